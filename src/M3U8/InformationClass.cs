@@ -132,7 +132,14 @@ namespace M3U8
         public string defectUrl = string.Empty;
         public string m3u8Url = string.Empty;
         public string keyUrl = string.Empty;
-        
+
+        /// <summary>
+        /// 复制一份,每个片段持有自己的密钥和向量
+        /// </summary>
+        public struct_KEY Copy()
+        {
+            return (struct_KEY)MemberwiseClone();
+        }
     }
 
     /// <summary>

@@ -233,7 +233,7 @@ namespace M3U8
                                 TS.title = serialNumbers.ToString();
                                 TS.urlTxt = Title;
                                 TS.completeUrlTxt = Sharing.RegexGetText(Title, @"(https{0,1}://)", 1) == String.Empty ? url.Header + Title : Title;
-                                TS.Key = newKEY;
+                                TS.Key = newKEY.Copy();
                                 TS.Key.isEncryption = newKEY.keyWay != String.Empty;
                                 if (TS.Key.isEncryption && TS.Key.IvValue == String.Empty)
                                 {
@@ -724,7 +724,7 @@ namespace M3U8
                                 TS.title = serialNumbers.ToString();
                                 TS.urlTxt = Title;
                                 TS.completeUrlTxt = Sharing.RegexGetText(Title, @"(https{0,1}://)", 1) == String.Empty ? url.Header + Title : Title;
-                                TS.Key = newKEY;
+                                TS.Key = newKEY.Copy();
                                 TS.Key.isEncryption = newKEY.keyWay != String.Empty;
                                 if (TS.Key.isEncryption && TS.Key.IvValue == String.Empty)
                                 {

@@ -1,0 +1,218 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+
+// 窗口和 Widget 是全局的, 测试一个接一个地跑
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace M3U8.Tests
+{
+    /// <summary>
+    /// 测试用的 HTTP 服务, 在 127.0.0.1 上提供播放列表、密钥和片段
+    /// </summary>
+    public sealed class TestServer : IDisposable
+    {
+        private readonly HttpListener listener = new HttpListener();
+        private readonly Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
+        /// <summary>收到的请求: "方法 路径 User-Agent"</summary>
+        public readonly List<string> Requests = new List<string>();
+        /// <summary>大于 0 时片段每 1KB 停顿这么多毫秒</summary>
+        public int ChunkDelay;
+        public readonly string Root;
+
+        public TestServer()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            Root = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
+            listener.Prefixes.Add(Root);
+            listener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        public void Add(string path, byte[] body) { lock (files) files[path] = body; }
+        public void Add(string path, string text) { Add(path, Encoding.UTF8.GetBytes(text)); }
+        public void Remove(string path) { lock (files) files.Remove(path); }
+
+        private void Serve()
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = listener.GetContext(); } catch { return; }
+                ThreadPool.QueueUserWorkItem(_ => Answer(context));
+            }
+        }
+
+        private void Answer(HttpListenerContext context)
+        {
+            string path = context.Request.Url.AbsolutePath.TrimStart('/');
+            lock (Requests) Requests.Add(context.Request.HttpMethod + " " + path + " " + context.Request.UserAgent);
+            byte[] body;
+            lock (files) files.TryGetValue(path, out body);
+            try
+            {
+                if (body == null)
+                {
+                    context.Response.StatusCode = 404;
+                }
+                else
+                {
+                    context.Response.ContentLength64 = body.Length;
+                    if (context.Request.HttpMethod != "HEAD")
+                    {
+                        int step = (ChunkDelay > 0 && path.EndsWith(".ts")) ? 1024 : body.Length;
+                        for (int i = 0; i < body.Length; i += step)
+                        {
+                            if (i > 0) Thread.Sleep(ChunkDelay);
+                            context.Response.OutputStream.Write(body, i, Math.Min(step, body.Length - i));
+                        }
+                    }
+                }
+                context.Response.Close();
+            }
+            catch { }
+        }
+
+        public void Dispose() { listener.Close(); }
+    }
+
+    /// <summary>
+    /// 像 Program 那样打开主窗口, 设置放在程序旁的 Register.ini 里
+    /// </summary>
+    public sealed class App : IDisposable
+    {
+        public static readonly string StartupDir = Sharing.StartupPath();
+        public static readonly string Ini = StartupDir + "Register.ini";
+        public static readonly string Ffmpeg = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "commandLineExe", "ffmpeg.exe");
+        public readonly string SaveDir;
+        public readonly mainForm Main;
+        public readonly Form1 Page;
+        public readonly mergeForm Merge;
+
+        public App(bool isMy = false, string ffmpeg = null)
+        {
+            SaveDir = NewDir();
+            File.WriteAllText(Ini, string.Format("[程序配置]\r\nffmpeg={0}\r\n保存目录={1}\r\nIsMy={2}\r\n", ffmpeg ?? Ffmpeg, SaveDir, isMy));
+            Main = new mainForm();
+            Main.Show();
+            Page = Field<Form1>(Main, "form1");
+            Merge = Field<mergeForm>(Main, "mergeForm1");
+            Pump(300);
+        }
+
+        public static string NewDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "m3u8-test-" + Guid.NewGuid().ToString("N").Substring(0, 8)) + "/";
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+        }
+
+        public T Get<T>(string name) { return Field<T>(Page, name); }
+        public T GetMerge<T>(string name) { return Field<T>(Merge, name); }
+
+        public string Status { get { return Widget.Ssp.Items[1].Text; } }
+        public string Tips { get { return Widget.TipsBox.Text; } }
+        public ListView.ListViewItemCollection Rows { get { return Widget.List.Items; } }
+
+        public static void Pump(int milliseconds)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>处理窗口消息直到条件成立, 超时则失败</summary>
+        public static void WaitFor(Func<bool> condition, int seconds = 60)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (!condition())
+            {
+                if (DateTime.Now > end) throw new TimeoutException("等待超时: " + Widget.Ssp.Items[1].Text);
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>在地址栏填入地址并开始解析, 等到解析结束</summary>
+        public void Parse(string url)
+        {
+            Get<TextBox>("textBox_M3U8Url").Text = url;
+            Button start = Get<Button>("button_Analysis");
+            start.PerformClick();
+            Pump(200);
+            WaitFor(() => start.Enabled);
+        }
+
+        /// <summary>开始下载, 等到这一轮结束</summary>
+        public void Download()
+        {
+            Button start = Get<Button>("button_Analysis");
+            start.PerformClick();
+            WaitFor(() => !start.Enabled, 10);
+            WaitFor(() => start.Enabled);
+        }
+
+        public void Dispose()
+        {
+            Main.Close();
+            Main.Dispose();
+            Pump(100);
+            File.Delete(Ini);
+            try { Directory.Delete(SaveDir, true); } catch { }
+        }
+    }
+
+    /// <summary>
+    /// 测试数据
+    /// </summary>
+    public static class Data
+    {
+        public const string Key = "0123456789abcdef";
+
+        /// <summary>AES-128-CBC 加密, 密钥和 IV 都取文本的 UTF-8 字节, 与程序解密的方式一致</summary>
+        public static byte[] Encrypt(byte[] plain, string key, string iv)
+        {
+            using (var aes = Aes.Create())
+            {
+                aes.Key = Encoding.UTF8.GetBytes(key);
+                aes.IV = Encoding.UTF8.GetBytes(iv);
+                return aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length);
+            }
+        }
+
+        /// <summary>不是视频的片段内容, ffmpeg 合并不了</summary>
+        public static byte[] Plain(int n, int size = 3000)
+        {
+            var bytes = new byte[size];
+            new Random(n).NextBytes(bytes);
+            return bytes;
+        }
+
+        /// <summary>播放列表, 片段名相对于列表</summary>
+        public static string Playlist(IEnumerable<string> segments, string keyLine = null)
+        {
+            var text = new StringBuilder("#EXTM3U\n#EXT-X-VERSION:3\n#EXT-X-TARGETDURATION:10\n");
+            if (keyLine != null) text.Append(keyLine + "\n");
+            foreach (string segment in segments) text.Append("#EXTINF:10.0,\n" + segment + "\n");
+            return text.Append("#EXT-X-ENDLIST\n").ToString();
+        }
+    }
+}

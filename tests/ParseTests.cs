@@ -1,0 +1,31 @@
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace M3U8.Tests
+{
+    public class ParseTests
+    {
+        [Fact]
+        public void RelativeSegmentsAndKeyFillListAndInformation()
+        {
+            using (var server = new TestServer())
+            using (var app = new App())
+            {
+                server.Add("v/key.key", Data.Key);
+                server.Add("v/index.m3u8", Data.Playlist(new[] { "a.ts", "b.ts", "c.ts" }, "#EXT-X-KEY:METHOD=AES-128,URI=\"key.key\""));
+                foreach (string name in new[] { "a.ts", "b.ts", "c.ts" }) server.Add("v/" + name, Data.Plain(1));
+
+                app.Parse(server.Root + "v/index.m3u8");
+
+                Assert.Equal(new[] { "第0片段", "第1片段", "第2片段" }, app.Rows.Cast<ListViewItem>().Select(r => r.SubItems[1].Text));
+                Assert.Equal(server.Root + "v/b.ts", app.Rows[1].SubItems[5].Text);
+                Assert.Equal("片段总数:3", app.Get<Label>("label8").Text);
+                Assert.Equal("解密密钥:" + Data.Key.ToUpper(), app.Get<Label>("label9").Text);
+                Assert.Equal("加密类型:AES-128", app.Get<Label>("label10").Text);
+                Assert.Equal("预估时长:0.5分钟", app.Get<Label>("label7").Text);
+                Assert.Equal("开始下载", app.Get<Button>("button_Analysis").Text);
+            }
+        }
+    }
+}
