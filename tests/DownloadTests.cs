@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Timer = System.Windows.Forms.Timer;
 using Xunit;
 
 namespace M3U8.Tests
@@ -25,6 +26,87 @@ namespace M3U8.Tests
                 string joined = app.SaveDir + app.Get<TextBox>("textBox_FileName").Text + ".ts";
                 Assert.Equal("下载完成!", app.Status);
                 Assert.Equal(plain.SelectMany(p => p), File.ReadAllBytes(joined));
+            }
+        }
+        /// <summary>服务上放一个三片段的明文列表, 返回列表地址</summary>
+        private static string Serve(TestServer server, byte[][] segments)
+        {
+            var names = segments.Select((s, i) => "p" + i + ".ts").ToArray();
+            server.Add("v/index.m3u8", Data.Playlist(names));
+            for (int i = 0; i < segments.Length; i++) server.Add("v/" + names[i], segments[i]);
+            return server.Root + "v/index.m3u8";
+        }
+
+        [Fact]
+        public void CustomUserAgentIsSentWithSegmentRequests()
+        {
+            using (var server = new TestServer())
+            using (var app = new App())
+            {
+                app.Get<TextBox>("textBox_UserAgent").Text = "TestAgent/1.0";
+                app.Parse(Serve(server, new[] { Data.Plain(1), Data.Plain(2) }));
+                app.Download();
+
+                Assert.Equal("下载完成!", app.Status);
+                Assert.Contains("GET v/p0.ts TestAgent/1.0", server.Requests);
+                Assert.Contains("GET v/p1.ts TestAgent/1.0", server.Requests);
+            }
+        }
+
+        [Fact]
+        public void MergeModeZeroJoinsWithFfmpegAndRemovesSegments()
+        {
+            using (var server = new TestServer())
+            using (var app = new App())
+            {
+                app.Parse(Serve(server, Data.Video(2)));
+                string name = app.Get<TextBox>("textBox_FileName").Text;
+                app.Download();
+
+                Assert.Equal("下载完成!", app.Status);
+                Assert.Contains("合并文件成功", app.Tips);
+                Assert.DoesNotContain("ffmpeg合并文件失败", app.Tips);
+                Assert.True(new FileInfo(app.SaveDir + name + ".ts").Length > 0);
+                Assert.False(Directory.Exists(app.SaveDir + name));
+            }
+        }
+
+        [Fact]
+        public void ShutdownAfterRunStillEndsTheRun()
+        {
+            using (var server = new TestServer())
+            using (var app = new App())
+            {
+                app.Get<CheckBox>("checkBox1").Checked = true;
+                app.Parse(Serve(server, new[] { Data.Plain(1), Data.Plain(2) }));
+                app.Download();
+
+                Assert.Equal("下载完成!", app.Status);
+                // 关机请求发出后由 timer1 重复
+                Assert.True(app.Get<Timer>("timer1").Enabled);
+                app.Get<Timer>("timer1").Enabled = false;
+            }
+        }
+
+        [Fact]
+        public void MergeModeOneKeepsSegmentsAndWritesXmlIndex()
+        {
+            using (var server = new TestServer())
+            using (var app = new App(isMy: true))
+            {
+                string url = Serve(server, new[] { Data.Plain(1), Data.Plain(2), Data.Plain(3) });
+                app.Parse(url);
+                app.Get<ComboBox>("comboBox_mergeWay").SelectedIndex = 1;
+                string name = app.Get<TextBox>("textBox_FileName").Text;
+                app.Download();
+
+                var xml = new System.Xml.XmlDocument();
+                xml.Load(app.SaveDir + name + "/" + name + ".xml");
+                Assert.Equal(url, xml.DocumentElement.GetAttribute("URL"));
+                var files = xml.DocumentElement.SelectNodes("Ts").Cast<System.Xml.XmlNode>().Select(n => n.InnerText).ToArray();
+                Assert.Equal(new[] { "第0片段.ts", "第1片段.ts", "第2片段.ts" }, files);
+                Assert.All(files, f => Assert.True(File.Exists(app.SaveDir + name + "/" + f)));
+                Assert.False(File.Exists(app.SaveDir + name + ".ts"));
             }
         }
     }

@@ -99,15 +99,37 @@ namespace M3U8.Tests
         public readonly Form1 Page;
         public readonly mergeForm Merge;
 
-        public App(bool isMy = false, string ffmpeg = null)
+        /// <summary>程序弹出并被关掉的消息框的文本</summary>
+        public readonly List<string> MessageBoxes = new List<string>();
+        private readonly HashSet<Form> answered = new HashSet<Form>();
+        private readonly System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 100 };
+
+        /// <summary>ini 为空时写入默认设置</summary>
+        public App(bool isMy = false, string ffmpeg = null, string ini = null)
         {
             SaveDir = NewDir();
-            File.WriteAllText(Ini, string.Format("[程序配置]\r\nffmpeg={0}\r\n保存目录={1}\r\nIsMy={2}\r\n", ffmpeg ?? Ffmpeg, SaveDir, isMy));
+            File.WriteAllText(Ini, ini ?? string.Format("[程序配置]\r\nffmpeg={0}\r\n保存目录={1}\r\nIsMy={2}\r\n", ffmpeg ?? Ffmpeg, SaveDir, isMy));
+            // 消息框等人点击, 这里替人点确定
+            closer.Tick += delegate
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible && answered.Add(f)).ToList())
+                {
+                    MessageBoxes.Add(Field<string>(box, "msgbox_text"));
+                    box.BeginInvoke((MethodInvoker)delegate { Field<Button[]>(box, "buttons")[0].PerformClick(); });
+                }
+            };
+            closer.Start();
             Main = new mainForm();
             Main.Show();
             Page = Field<Form1>(Main, "form1");
             Merge = Field<mergeForm>(Main, "mergeForm1");
             Pump(300);
+        }
+
+        public void ShowMergePage()
+        {
+            Field<TabControl>(Main, "tabControl1").SelectedIndex = 1;
+            Pump(200);
         }
 
         public static string NewDir()
@@ -119,7 +141,11 @@ namespace M3U8.Tests
 
         public static T Field<T>(object owner, string name)
         {
-            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+            for (Type type = owner.GetType(); ; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (field != null) return (T)field.GetValue(owner);
+            }
         }
 
         public T Get<T>(string name) { return Field<T>(Page, name); }
@@ -170,8 +196,42 @@ namespace M3U8.Tests
             WaitFor(() => start.Enabled);
         }
 
+        /// <summary>对话框打开后用定时器回答它: 文件对话框填入 path 后确定, 目录对话框直接确定</summary>
+        public static void Answer(CommonDialog dialog, string path = null)
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += delegate
+            {
+                Form form = Field<Form>(dialog, "form");
+                if (form == null || !form.Visible) return;
+                timer.Stop();
+                if (dialog is FileDialog)
+                {
+                    Field<ComboBox>(dialog, "fileNameComboBox").Text = path;
+                    Field<Button>(dialog, "openSaveButton").PerformClick();
+                }
+                else
+                {
+                    Field<Button>(dialog, "okButton").PerformClick();
+                }
+            };
+            timer.Start();
+        }
+
+        /// <summary>等程序弹出的消息框出现, 关掉它并返回它的文本</summary>
+        public static string CloseMessageBox(int seconds = 60)
+        {
+            Form box = null;
+            WaitFor(() => (box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible)) != null, seconds);
+            string text = Field<string>(box, "msgbox_text");
+            box.BeginInvoke((MethodInvoker)delegate { Field<Button[]>(box, "buttons")[0].PerformClick(); });
+            WaitFor(() => !box.Visible);
+            return text;
+        }
+
         public void Dispose()
         {
+            closer.Stop();
             Main.Close();
             Main.Dispose();
             Pump(100);
@@ -204,6 +264,32 @@ namespace M3U8.Tests
             var bytes = new byte[size];
             new Random(n).NextBytes(bytes);
             return bytes;
+        }
+
+        /// <summary>用 Debian 的 ffmpeg 生成 count 个一秒的 MPEG-TS 视频片段</summary>
+        public static byte[][] Video(int count)
+        {
+            string dir = App.NewDir();
+            var ffmpeg = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("ffmpeg",
+                string.Format("-loglevel error -f lavfi -i testsrc=duration={0}:size=64x48:rate=10 -c:v mpeg2video -f segment -segment_time 1 {1}s%d.ts", count, dir)) { UseShellExecute = false });
+            ffmpeg.WaitForExit();
+            var segments = Enumerable.Range(0, count).Select(i => File.ReadAllBytes(dir + "s" + i + ".ts")).ToArray();
+            Directory.Delete(dir, true);
+            return segments;
+        }
+
+        /// <summary>Debian 的 ffmpeg 用 concat 不重编码地合并这些片段</summary>
+        public static byte[] Concat(byte[][] segments)
+        {
+            string dir = App.NewDir();
+            for (int i = 0; i < segments.Length; i++) File.WriteAllBytes(dir + i + ".ts", segments[i]);
+            File.WriteAllLines(dir + "list.txt", segments.Select((s, i) => "file '" + dir + i + ".ts'"));
+            var ffmpeg = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("ffmpeg",
+                string.Format("-loglevel error -y -f concat -safe 0 -i {0}list.txt -c copy {0}out.ts", dir)) { UseShellExecute = false });
+            ffmpeg.WaitForExit();
+            byte[] joined = File.ReadAllBytes(dir + "out.ts");
+            Directory.Delete(dir, true);
+            return joined;
         }
 
         /// <summary>播放列表, 片段名相对于列表</summary>

@@ -372,7 +372,8 @@ namespace M3U8
                 }
 
                 Sharing.setTips("开始下载");
-                thread_ = new Thread(startDownload);//开始下载m3u8
+                // Callbacks call startDownload under locker, so the first call takes it too.
+                thread_ = new Thread(() => { lock (locker) startDownload(); });//开始下载m3u8
                 thread_.IsBackground = true;
                 thread_.Start();
             }
@@ -535,6 +536,7 @@ namespace M3U8
                 Widget.MenuStrip = contextMenuStrip1;
                 Widget.start = button_Analysis;
                 Widget.TipsBox = textBox4;
+                Widget.totalProgressBar.VisibleChanged += toolStripProgressBar1_VisibleChanged;
                 this.textBox_cookie.LostFocus += TB_routine_LostFocus;  // 将分别绑定GotFocus事件和LostFocus事件的处理函数
                 this.textBox_cookie.GotFocus += TB_routine_GotFocus;
 
@@ -1664,7 +1666,7 @@ namespace M3U8
                 //2. UserAgent
                 if (text != string.Empty && text.Length > 0)
                 {
-                    RequestHeader._Host = text;
+                    RequestHeader._UserAgent = text;
                 }
 
 

@@ -1030,7 +1030,7 @@ namespace M3U8
 				if (TsDescription.Length > 5) {
 					File.WriteAllText(tempFilePath, TsDescription.ToString());
 					string Parameter = string.Format("-y -f concat -i \"{0}\" -c copy \"{1}\"", tempFilePath, savePath);
-					Pipeline.pipeline.run(Sharing.StartupPath() + @"commandLineExe\ffmpeg.exe", Parameter, ProcessWindowStyle.Hidden, true);
+					Pipeline.pipeline.run(Sharing.ffmpegPath, Parameter, ProcessWindowStyle.Hidden, true);
 				}
 				// Success is judged only by the output file existing, not by ffmpeg's exit status.
 				if (File.Exists(savePath)) {
@@ -1117,7 +1117,7 @@ namespace M3U8
 			{
 				IVTable.AddRange(File.ReadAllLines(IvValue));
 			}
-			int pos = fileDir.LastIndexOf('\\');
+			int pos = fileDir.LastIndexOf(Path.DirectorySeparatorChar);
 			double sTemp = 0.0;
 			if (pos < 0) return TsPath2;
 			string fileName = fileDir.Substring(pos + 1);

@@ -1,0 +1,133 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+
+namespace M3U8.Tests
+{
+    public class MergeTests
+    {
+        /// <summary>把文件写进一个新目录, 用“添加文件”加到合并页</summary>
+        private static string AddFiles(App app, IDictionary<string, byte[]> files)
+        {
+            string dir = App.NewDir() + "src/";
+            Directory.CreateDirectory(dir);
+            foreach (var file in files) File.WriteAllBytes(dir + file.Key, file.Value);
+            App.Answer(app.GetMerge<OpenFileDialog>("openFileDialog1"), string.Join(" ", files.Keys.Select(name => "\"" + dir + name + "\"")));
+            app.GetMerge<Button>("button8").PerformClick();
+            App.WaitFor(() => app.GetMerge<DoubleBufferListView>("doubleBufferListView1").Items.Count == files.Count, 10);
+            return dir;
+        }
+
+        private static string[] Names(App app)
+        {
+            return app.GetMerge<DoubleBufferListView>("doubleBufferListView1").Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+        }
+
+        private static void ClickHeader(App app, int column)
+        {
+            var list = app.GetMerge<DoubleBufferListView>("doubleBufferListView1");
+            typeof(ListView).GetMethod("OnColumnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { new ColumnClickEventArgs(column) });
+        }
+
+        [Fact]
+        public void HeaderClickSortsAscendingThenDescending()
+        {
+            using (var app = new App())
+            {
+                app.ShowMergePage();
+                AddFiles(app, new Dictionary<string, byte[]> { { "b.ts", new byte[1] }, { "C.ts", new byte[1] }, { "a.ts", new byte[1] } });
+                Assert.Equal(new[] { "b", "C", "a" }, Names(app));
+
+                ClickHeader(app, 0);
+                Assert.Equal(new[] { "a", "b", "C" }, Names(app));
+                ClickHeader(app, 0);
+                Assert.Equal(new[] { "C", "b", "a" }, Names(app));
+            }
+        }
+        private static void Select(App app, int row)
+        {
+            app.GetMerge<DoubleBufferListView>("doubleBufferListView1").Items[row].Selected = true;
+        }
+
+        /// <summary>填好保存目录和文件名, 开始合并并等它结束</summary>
+        private static string StartMerge(App app, int mode)
+        {
+            app.GetMerge<TextBox>("textBox1").Text = app.SaveDir;
+            app.GetMerge<TextBox>("textBox2").Text = "out.ts";
+            app.GetMerge<ComboBox>("comboBox2").SelectedIndex = mode;
+            app.GetMerge<Button>("button9").PerformClick();
+            App.WaitFor(() => !app.GetMerge<Button>("button9").Enabled, 10);
+            App.WaitFor(() => app.GetMerge<Button>("button9").Enabled);
+            return app.SaveDir + "out.ts";
+        }
+
+        [Fact]
+        public void UpDownAndDeleteChangeTheList()
+        {
+            using (var app = new App())
+            {
+                app.ShowMergePage();
+                AddFiles(app, new Dictionary<string, byte[]> { { "a.ts", new byte[1] }, { "b.ts", new byte[1] }, { "c.ts", new byte[1] }, { "d.ts", new byte[1] } });
+
+                Select(app, 2);
+                app.GetMerge<Button>("button5").PerformClick();
+                Assert.Equal(new[] { "a", "c", "b", "d" }, Names(app));
+                Select(app, 0);
+                app.GetMerge<Button>("button6").PerformClick();
+                Assert.Equal(new[] { "c", "a", "b", "d" }, Names(app));
+                // 第一行不能再上移, 最后一行不能再下移
+                Select(app, 0);
+                app.GetMerge<Button>("button5").PerformClick();
+                Select(app, 3);
+                app.GetMerge<Button>("button6").PerformClick();
+                Assert.Equal(new[] { "c", "a", "b", "d" }, Names(app));
+                Select(app, 1);
+                app.GetMerge<Button>("button3").PerformClick();
+                Assert.Equal(new[] { "c", "b", "d" }, Names(app));
+                app.GetMerge<Button>("button4").PerformClick();
+                Assert.Empty(Names(app));
+            }
+        }
+
+        [Fact]
+        public void DirectWriteJoinsFilesInListOrder()
+        {
+            using (var app = new App())
+            {
+                app.ShowMergePage();
+                AddFiles(app, new Dictionary<string, byte[]> { { "a.ts", Data.Plain(1) }, { "b.ts", Data.Plain(2) }, { "c.ts", Data.Plain(3) } });
+                Select(app, 2);
+                app.GetMerge<Button>("button5").PerformClick();
+
+                string output = StartMerge(app, 1);
+
+                Assert.Equal("合并成功!", app.Status);
+                Assert.Equal(new[] { Data.Plain(1), Data.Plain(3), Data.Plain(2) }.SelectMany(b => b), File.ReadAllBytes(output));
+            }
+        }
+
+        [Fact]
+        public void DecryptBeforeMergeUsesSerialNumberIvsAndRemovesDecryptedCopies()
+        {
+            using (var app = new App())
+            {
+                var plain = Data.Video(2);
+                app.ShowMergePage();
+                string dir = AddFiles(app, new Dictionary<string, byte[]> {
+                    { "a.ts", Data.Encrypt(plain[0], Data.Key, "0000000000000000") },
+                    { "b.ts", Data.Encrypt(plain[1], Data.Key, "1000000000000000") } });
+                app.GetMerge<CheckBox>("checkBox2").Checked = true;
+                app.GetMerge<TextBox>("textBox_key").Text = Data.Key;
+
+                string output = StartMerge(app, 1);
+
+                Assert.Equal("合并成功!", app.Status);
+                Assert.Equal(Data.Concat(plain), File.ReadAllBytes(output));
+                Assert.False(Directory.Exists(Path.GetDirectoryName(dir.TrimEnd('/')) + "/[解密]src"));
+            }
+        }
+    }
+}
