@@ -83,7 +83,7 @@ namespace M3U8.Tests
 
                 Assert.Equal("下载完成!", app.Status);
                 // 关机请求发出后由 timer1 重复
-                Assert.True(app.Get<Timer>("timer1").Enabled);
+                App.WaitFor(() => app.Get<Timer>("timer1").Enabled, 10);
                 app.Get<Timer>("timer1").Enabled = false;
             }
         }
@@ -107,6 +107,79 @@ namespace M3U8.Tests
                 Assert.Equal(new[] { "第0片段.ts", "第1片段.ts", "第2片段.ts" }, files);
                 Assert.All(files, f => Assert.True(File.Exists(app.SaveDir + name + "/" + f)));
                 Assert.False(File.Exists(app.SaveDir + name + ".ts"));
+            }
+        }
+        [Fact]
+        public void MergeModeTwoJoinsBytesWhenFfmpegFailsAndKeepsSegments()
+        {
+            using (var server = new TestServer())
+            using (var app = new App(isMy: true))
+            {
+                var plain = new[] { Data.Plain(1), Data.Plain(2) };
+                app.Parse(Serve(server, plain));
+                app.Get<ComboBox>("comboBox_mergeWay").SelectedIndex = 2;
+                string name = app.Get<TextBox>("textBox_FileName").Text;
+                app.Download();
+
+                Assert.Contains("ffmpeg合并文件失败", app.Tips);
+                Assert.Equal(plain.SelectMany(p => p), File.ReadAllBytes(app.SaveDir + name + ".ts"));
+                Assert.Equal(plain[1], File.ReadAllBytes(app.SaveDir + name + "/第1片段.ts"));
+            }
+        }
+
+        [Fact]
+        public void MissingSegmentIsRetriedReportedAndFinishedByRepairDownload()
+        {
+            using (var server = new TestServer())
+            using (var app = new App())
+            {
+                var plain = new[] { Data.Plain(1), Data.Plain(2), Data.Plain(3) };
+                app.Parse(Serve(server, plain));
+                server.Remove("v/p1.ts");
+                string name = app.Get<TextBox>("textBox_FileName").Text;
+                app.Download();
+
+                // 自动重试一遍后仍失败
+                Assert.Equal(2, server.Requests.Count(r => r.StartsWith("GET v/p1.ts")));
+                App.WaitFor(() => app.MessageBoxes.Contains("合并视频无法进行!原因:1个片段下载失败."));
+                Assert.Equal("下载失败", app.Rows[1].SubItems[4].Text);
+                Assert.Equal("补刀下载", app.Get<Button>("button_Analysis").Text);
+                Assert.False(File.Exists(app.SaveDir + name + ".ts"));
+
+                server.Add("v/p1.ts", plain[1]);
+                app.Download();
+
+                Assert.Equal("下载完成!", app.Status);
+                Assert.Equal("开始下载", app.Get<Button>("button_Analysis").Text);
+                Assert.Equal(plain.SelectMany(p => p), File.ReadAllBytes(app.SaveDir + name + ".ts"));
+            }
+        }
+
+        [Fact]
+        public void StopEndsRunningDownloadAndClearResetsThePage()
+        {
+            using (var server = new TestServer())
+            using (var app = new App())
+            {
+                app.Parse(Serve(server, Enumerable.Range(1, 6).Select(i => Data.Plain(i, 40000)).ToArray()));
+                server.ChunkDelay = 100;
+                Button start = app.Get<Button>("button_Analysis"), stop = app.Get<Button>("button_Stop");
+                start.PerformClick();
+                App.WaitFor(() => app.Rows.Cast<ListViewItem>().Any(r => r.SubItems[4].Text == "下载中"), 10);
+                Assert.True(Widget.totalProgressBar.Visible);
+                Assert.Equal("停止", stop.Text);
+
+                stop.PerformClick();
+                App.WaitFor(() => app.Status == "已停止");
+                Assert.True(start.Enabled);
+                Assert.Contains(app.Rows.Cast<ListViewItem>(), r => r.SubItems[4].Text == "终止");
+                Assert.False(Widget.totalProgressBar.Visible);
+
+                Assert.Equal("清空", stop.Text);
+                stop.PerformClick();
+                Assert.Equal(0, app.Rows.Count);
+                Assert.Equal("开始解析", start.Text);
+                Assert.Equal("准备就绪", app.Status);
             }
         }
     }

@@ -194,6 +194,8 @@ namespace M3U8.Tests
             start.PerformClick();
             WaitFor(() => !start.Enabled, 10);
             WaitFor(() => start.Enabled);
+            // 按钮恢复后还有状态文字和关机请求在后面
+            Pump(300);
         }
 
         /// <summary>对话框打开后用定时器回答它: 文件对话框填入 path 后确定, 目录对话框直接确定</summary>

@@ -12,7 +12,7 @@ namespace M3U8.Tests
         /// <summary>把文件写进一个新目录, 用“添加文件”加到合并页</summary>
         private static string AddFiles(App app, IDictionary<string, byte[]> files)
         {
-            string dir = App.NewDir() + "src/";
+            string dir = app.SaveDir + "src/";
             Directory.CreateDirectory(dir);
             foreach (var file in files) File.WriteAllBytes(dir + file.Key, file.Value);
             App.Answer(app.GetMerge<OpenFileDialog>("openFileDialog1"), string.Join(" ", files.Keys.Select(name => "\"" + dir + name + "\"")));

@@ -27,5 +27,38 @@ namespace M3U8.Tests
                 Assert.Equal("开始下载", app.Get<Button>("button_Analysis").Text);
             }
         }
+        [Fact]
+        public void NestedPlaylistIsFollowed()
+        {
+            using (var server = new TestServer())
+            using (var app = new App())
+            {
+                server.Add("v/master.m3u8", "#EXTM3U\n#EXT-X-STREAM-INF:BANDWIDTH=1280000\nlow/index.m3u8\n");
+                server.Add("v/low/index.m3u8", Data.Playlist(new[] { "a.ts", "b.ts" }));
+                server.Add("v/low/a.ts", Data.Plain(1));
+                server.Add("v/low/b.ts", Data.Plain(2));
+
+                app.Parse(server.Root + "v/master.m3u8");
+
+                Assert.Equal(2, app.Rows.Count);
+                Assert.Equal(server.Root + "v/low/a.ts", app.Rows[0].SubItems[5].Text);
+                Assert.Equal("加密类型:无加密", app.Get<Label>("label10").Text);
+            }
+        }
+
+        [Fact]
+        public void AddressUnderThreeCharactersDoesNothing()
+        {
+            using (var server = new TestServer())
+            using (var app = new App())
+            {
+                app.Parse(" a b ");
+
+                Assert.Equal(0, app.Rows.Count);
+                Assert.Equal("开始解析", app.Get<Button>("button_Analysis").Text);
+                Assert.Equal("准备就绪", app.Status);
+                Assert.DoesNotContain("开始解析M3U8", app.Tips);
+            }
+        }
     }
 }

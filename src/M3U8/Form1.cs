@@ -2168,15 +2168,15 @@ namespace M3U8
 
                 for (int i=0;i<Items.Count;i++)
                 {
-                    // Rows are grouped by the host of their full address. entryNumber counts rows
-                    // after the first of each host, so a host with 3 rows has 2.
+                    // Rows are grouped by the host of their full address. entryNumber counts the
+                    // rows of each host, which is the count reported as removed.
                     id = sList.FindIndex(t => t.domainName == Sharing.RegexGetText(Items[i].SubItems[5].Text, "https*://(.*?)/", 1));
 
                     if (id == -1)//没找到
                     {
                         struct_Advertisement adVitem = new struct_Advertisement();
                         adVitem.domainName = Sharing.RegexGetText(Items[i].SubItems[5].Text, "https*://(.*?)/", 1);
-                        adVitem.entryNumber = 0;
+                        adVitem.entryNumber = 1;
                         sList.Add(adVitem);
                     }
                     else
