@@ -129,5 +129,25 @@ namespace M3U8.Tests
                 Assert.False(Directory.Exists(Path.GetDirectoryName(dir.TrimEnd('/')) + "/[解密]src"));
             }
         }
+        [Fact]
+        public void MergeRefusesMissingFolderAndShortKey()
+        {
+            using (var app = new App())
+            {
+                app.ShowMergePage();
+                AddFiles(app, new Dictionary<string, byte[]> { { "a.ts", Data.Plain(1) }, { "b.ts", Data.Plain(2) } });
+                app.GetMerge<TextBox>("textBox1").Text = app.SaveDir + "missing/";
+                app.GetMerge<Button>("button9").PerformClick();
+                App.WaitFor(() => app.MessageBoxes.Contains("保存目录不存在!"));
+
+                app.GetMerge<CheckBox>("checkBox2").Checked = true;
+                app.GetMerge<TextBox>("textBox_key").Text = "0123456789";
+                app.GetMerge<TextBox>("textBox1").Text = app.SaveDir;
+                app.GetMerge<Button>("button9").PerformClick();
+                App.WaitFor(() => app.MessageBoxes.Contains("密钥不能为空!"));
+                Assert.Equal(new[] { "src" }, Directory.GetDirectories(app.SaveDir).Select(Path.GetFileName));
+                Assert.Empty(Directory.GetFiles(app.SaveDir));
+            }
+        }
     }
 }
