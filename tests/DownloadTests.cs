@@ -28,15 +28,6 @@ namespace M3U8.Tests
                 Assert.Equal(plain.SelectMany(p => p), File.ReadAllBytes(joined));
             }
         }
-        /// <summary>服务上放一个三片段的明文列表, 返回列表地址</summary>
-        private static string Serve(TestServer server, byte[][] segments)
-        {
-            var names = segments.Select((s, i) => "p" + i + ".ts").ToArray();
-            server.Add("v/index.m3u8", Data.Playlist(names));
-            for (int i = 0; i < segments.Length; i++) server.Add("v/" + names[i], segments[i]);
-            return server.Root + "v/index.m3u8";
-        }
-
         [Fact]
         public void CustomUserAgentIsSentWithSegmentRequests()
         {
@@ -44,7 +35,7 @@ namespace M3U8.Tests
             using (var app = new App())
             {
                 app.Get<TextBox>("textBox_UserAgent").Text = "TestAgent/1.0";
-                app.Parse(Serve(server, new[] { Data.Plain(1), Data.Plain(2) }));
+                app.Parse(server.Playlist(new[] { Data.Plain(1), Data.Plain(2) }));
                 app.Download();
 
                 Assert.Equal("下载完成!", app.Status);
@@ -59,7 +50,7 @@ namespace M3U8.Tests
             using (var server = new TestServer())
             using (var app = new App())
             {
-                app.Parse(Serve(server, Data.Video(2)));
+                app.Parse(server.Playlist(Data.Video(2)));
                 string name = app.Get<TextBox>("textBox_FileName").Text;
                 app.Download();
 
@@ -78,7 +69,7 @@ namespace M3U8.Tests
             using (var app = new App())
             {
                 app.Get<CheckBox>("checkBox1").Checked = true;
-                app.Parse(Serve(server, new[] { Data.Plain(1), Data.Plain(2) }));
+                app.Parse(server.Playlist(new[] { Data.Plain(1), Data.Plain(2) }));
                 app.Download();
 
                 Assert.Equal("下载完成!", app.Status);
@@ -94,7 +85,7 @@ namespace M3U8.Tests
             using (var server = new TestServer())
             using (var app = new App(isMy: true))
             {
-                string url = Serve(server, new[] { Data.Plain(1), Data.Plain(2), Data.Plain(3) });
+                string url = server.Playlist(new[] { Data.Plain(1), Data.Plain(2), Data.Plain(3) });
                 app.Parse(url);
                 app.Get<ComboBox>("comboBox_mergeWay").SelectedIndex = 1;
                 string name = app.Get<TextBox>("textBox_FileName").Text;
@@ -116,7 +107,7 @@ namespace M3U8.Tests
             using (var app = new App(isMy: true))
             {
                 var plain = new[] { Data.Plain(1), Data.Plain(2) };
-                app.Parse(Serve(server, plain));
+                app.Parse(server.Playlist(plain));
                 app.Get<ComboBox>("comboBox_mergeWay").SelectedIndex = 2;
                 string name = app.Get<TextBox>("textBox_FileName").Text;
                 app.Download();
@@ -134,7 +125,7 @@ namespace M3U8.Tests
             using (var app = new App())
             {
                 var plain = new[] { Data.Plain(1), Data.Plain(2), Data.Plain(3) };
-                app.Parse(Serve(server, plain));
+                app.Parse(server.Playlist(plain));
                 server.Remove("v/p1.ts");
                 string name = app.Get<TextBox>("textBox_FileName").Text;
                 app.Download();
@@ -161,7 +152,7 @@ namespace M3U8.Tests
             using (var server = new TestServer())
             using (var app = new App())
             {
-                app.Parse(Serve(server, Enumerable.Range(1, 6).Select(i => Data.Plain(i, 40000)).ToArray()));
+                app.Parse(server.Playlist(Enumerable.Range(1, 6).Select(i => Data.Plain(i, 40000)).ToArray()));
                 server.ChunkDelay = 100;
                 Button start = app.Get<Button>("button_Analysis"), stop = app.Get<Button>("button_Stop");
                 start.PerformClick();
@@ -177,7 +168,7 @@ namespace M3U8.Tests
 
                 Assert.Equal("清空", stop.Text);
                 stop.PerformClick();
-                Assert.Equal(0, app.Rows.Count);
+                Assert.Empty(app.Rows);
                 Assert.Equal("开始解析", start.Text);
                 Assert.Equal("准备就绪", app.Status);
             }

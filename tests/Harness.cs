@@ -43,6 +43,15 @@ namespace M3U8.Tests
         public void Add(string path, string text) { Add(path, Encoding.UTF8.GetBytes(text)); }
         public void Remove(string path) { lock (files) files.Remove(path); }
 
+        /// <summary>放上 v/p0.ts, v/p1.ts ... 和列出它们的 v/index.m3u8, 返回列表地址</summary>
+        public string Playlist(byte[][] segments)
+        {
+            var names = segments.Select((s, i) => "p" + i + ".ts").ToArray();
+            Add("v/index.m3u8", Data.Playlist(names));
+            for (int i = 0; i < segments.Length; i++) Add("v/" + names[i], segments[i]);
+            return Root + "v/index.m3u8";
+        }
+
         private void Serve()
         {
             while (listener.IsListening)

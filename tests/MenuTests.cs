@@ -8,14 +8,6 @@ namespace M3U8.Tests
 {
     public class MenuTests
     {
-        private static string Serve(TestServer server, byte[][] segments)
-        {
-            var names = segments.Select((s, i) => "p" + i + ".ts").ToArray();
-            server.Add("v/index.m3u8", Data.Playlist(names));
-            for (int i = 0; i < segments.Length; i++) server.Add("v/" + names[i], segments[i]);
-            return server.Root + "v/index.m3u8";
-        }
-
         private static void Click(App app, string item)
         {
             app.Get<ToolStripMenuItem>(item).PerformClick();
@@ -27,7 +19,7 @@ namespace M3U8.Tests
             using (var server = new TestServer())
             using (var app = new App())
             {
-                app.Parse(Serve(server, new[] { Data.Plain(1), Data.Plain(2) }));
+                app.Parse(server.Playlist(new[] { Data.Plain(1), Data.Plain(2) }));
                 app.Rows[1].Selected = true;
                 Click(app, "toolStripMenuItem2");
                 App.Pump(200);
@@ -42,7 +34,7 @@ namespace M3U8.Tests
             using (var app = new App(isMy: true))
             {
                 var plain = new[] { Data.Plain(1), Data.Plain(2), Data.Plain(3) };
-                app.Parse(Serve(server, plain));
+                app.Parse(server.Playlist(plain));
                 app.Get<ComboBox>("comboBox_mergeWay").SelectedIndex = 1;
                 app.Download();
 
@@ -83,7 +75,7 @@ namespace M3U8.Tests
             using (var app = new App(isMy: true))
             {
                 var plain = new[] { Data.Plain(1), Data.Plain(2), Data.Plain(3) };
-                app.Parse(Serve(server, plain));
+                app.Parse(server.Playlist(plain));
                 app.Rows[1].Selected = true;
                 Click(app, "下载选中项ToolStripMenuItem");
                 App.WaitFor(() => app.Status == "下载完成!");

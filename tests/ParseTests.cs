@@ -54,7 +54,7 @@ namespace M3U8.Tests
             {
                 app.Parse(" a b ");
 
-                Assert.Equal(0, app.Rows.Count);
+                Assert.Empty(app.Rows);
                 Assert.Equal("开始解析", app.Get<Button>("button_Analysis").Text);
                 Assert.Equal("准备就绪", app.Status);
                 Assert.DoesNotContain("开始解析M3U8", app.Tips);
@@ -69,7 +69,7 @@ namespace M3U8.Tests
                 server.Add("v/page.m3u8", "<html></html>");
                 app.Parse(server.Root + "v/page.m3u8");
                 Assert.Equal("解析失败!", app.Status);
-                Assert.Equal(0, app.Rows.Count);
+                Assert.Empty(app.Rows);
 
                 // 密钥不是 16 个字符时弹窗报错
                 server.Add("v/key.key", "short");
@@ -77,7 +77,7 @@ namespace M3U8.Tests
                 server.Add("v/a.ts", Data.Plain(1));
                 app.Parse(server.Root + "v/index.m3u8");
                 App.WaitFor(() => app.MessageBoxes.Contains("获得的密钥不符合要求,原因可能是密钥经过加密处理!"));
-                Assert.Equal(0, app.Rows.Count);
+                Assert.Empty(app.Rows);
                 Assert.Equal("开始解析", app.Get<Button>("button_Analysis").Text);
             }
         }
