@@ -1,7 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -53,13 +55,14 @@ namespace M3U8.Tests
         }
 
         /// <summary>填好保存目录和文件名, 开始合并并等它结束</summary>
-        private static string StartMerge(App app, int mode)
+        private static string StartMerge(App app, int mode, Action whileRunning = null)
         {
             app.GetMerge<TextBox>("textBox1").Text = app.SaveDir;
             app.GetMerge<TextBox>("textBox2").Text = "out.ts";
             app.GetMerge<ComboBox>("comboBox2").SelectedIndex = mode;
             app.GetMerge<Button>("button9").PerformClick();
             App.WaitFor(() => !app.GetMerge<Button>("button9").Enabled, 10);
+            if (whileRunning != null) whileRunning();
             App.WaitFor(() => app.GetMerge<Button>("button9").Enabled);
             return app.SaveDir + "out.ts";
         }
@@ -147,6 +150,30 @@ namespace M3U8.Tests
                 App.WaitFor(() => app.MessageBoxes.Contains("密钥不能为空!"));
                 Assert.Equal(new[] { "src" }, Directory.GetDirectories(app.SaveDir).Select(Path.GetFileName));
                 Assert.Empty(Directory.GetFiles(app.SaveDir));
+            }
+        }
+        [Fact]
+        public void StopMergeEndsDirectWriteAfterTheCurrentFile()
+        {
+            using (var app = new App())
+            {
+                app.ShowMergePage();
+                string dir = AddFiles(app, Enumerable.Range(1, 5).ToDictionary(i => i + ".ts", i => Data.Plain(i)));
+                // 第一个文件换成命名管道, 测试打开它之前合并停在这里
+                File.Delete(dir + "1.ts");
+                System.Diagnostics.Process.Start("mkfifo", dir + "1.ts").WaitForExit();
+                Button stop = app.GetMerge<Button>("button1");
+
+                string output = StartMerge(app, 1, () =>
+                {
+                    stop.PerformClick();
+                    new Thread(() => File.OpenWrite(dir + "1.ts").Close()).Start();
+                });
+
+                // 停在第一个文件之后, 其余文件都没有写入
+                Assert.Equal("合并已停止.", app.Status);
+                Assert.Empty(File.ReadAllBytes(output));
+                Assert.False(stop.Enabled);
             }
         }
     }

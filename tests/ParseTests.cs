@@ -81,5 +81,22 @@ namespace M3U8.Tests
                 Assert.Equal("开始解析", app.Get<Button>("button_Analysis").Text);
             }
         }
+        [Fact]
+        public void EditingTheAddressResetsTheParsedPage()
+        {
+            using (var server = new TestServer())
+            using (var app = new App())
+            {
+                app.Parse(server.Playlist(new[] { Data.Plain(1) }));
+                Assert.Single(app.Rows);
+
+                app.Get<TextBox>("textBox_M3U8Url").Text += "?x";
+
+                Assert.Empty(app.Rows);
+                Assert.Equal("开始解析", app.Get<Button>("button_Analysis").Text);
+                Assert.Equal("", app.Get<TextBox>("textBox_FileName").Text);
+                Assert.Equal("准备就绪", app.Status);
+            }
+        }
     }
 }
