@@ -29,7 +29,7 @@ namespace M3U8.Tests
             }
         }
         [Fact]
-        public void CustomUserAgentIsSentWithSegmentRequests()
+        public void CustomUserAgentAndDefaultRefererAreSentWithSegmentRequests()
         {
             using (var server = new TestServer())
             using (var app = new App())
@@ -39,8 +39,9 @@ namespace M3U8.Tests
                 app.Download();
 
                 Assert.Equal("下载完成!", app.Status);
-                Assert.Contains("GET v/p0.ts TestAgent/1.0", server.Requests);
-                Assert.Contains("GET v/p1.ts TestAgent/1.0", server.Requests);
+                // Referer 栏为空时默认用片段所在目录
+                Assert.Contains("GET v/p0.ts TestAgent/1.0 " + server.Root + "v/", server.Requests);
+                Assert.Contains("GET v/p1.ts TestAgent/1.0 " + server.Root + "v/", server.Requests);
             }
         }
 

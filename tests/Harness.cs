@@ -22,7 +22,7 @@ namespace M3U8.Tests
     {
         private readonly HttpListener listener = new HttpListener();
         private readonly Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
-        /// <summary>收到的请求: "方法 路径 User-Agent"</summary>
+        /// <summary>收到的请求: "方法 路径 User-Agent Referer"</summary>
         public readonly List<string> Requests = new List<string>();
         /// <summary>大于 0 时片段每 1KB 停顿这么多毫秒</summary>
         public int ChunkDelay;
@@ -65,7 +65,7 @@ namespace M3U8.Tests
         private void Answer(HttpListenerContext context)
         {
             string path = context.Request.Url.AbsolutePath.TrimStart('/');
-            lock (Requests) Requests.Add(context.Request.HttpMethod + " " + path + " " + context.Request.UserAgent);
+            lock (Requests) Requests.Add(context.Request.HttpMethod + " " + path + " " + context.Request.UserAgent + " " + context.Request.Headers["Referer"]);
             byte[] body;
             lock (files) files.TryGetValue(path, out body);
             try

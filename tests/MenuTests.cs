@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -49,15 +50,19 @@ namespace M3U8.Tests
         }
 
         [Fact]
-        public void DeleteAdvertisementRemovesRowsOfTheRarerHost()
+        public void DeleteAdvertisementRemovesRowsOfTheRarerHostWithTheirKeyData()
         {
             using (var server = new TestServer())
-            using (var app = new App())
+            using (var app = new App(isMy: true))
             {
                 string ad = server.Root.Replace("127.0.0.1", "localhost");
                 var rows = Enumerable.Range(0, 8).Select(i => server.Root + "v/p" + i + ".ts").ToList();
                 rows.InsertRange(4, Enumerable.Range(0, 3).Select(i => ad + "ad/" + i + ".ts"));
-                server.Add("v/index.m3u8", Data.Playlist(rows));
+                server.Add("v/key.key", Data.Key);
+                server.Add("v/index.m3u8", Data.Playlist(rows, "#EXT-X-KEY:METHOD=AES-128,URI=\"key.key\""));
+                // 列表没给 IV 时按行的序号生成, 序号从 1 数起
+                for (int i = 0; i < rows.Count; i++)
+                    server.Add(rows[i].Replace(server.Root, ""), Data.Encrypt(Data.Plain(i), Data.Key, string.Concat(BitConverter.GetBytes(i + 1)).PadRight(16, '0')));
                 app.Parse(server.Root + "v/index.m3u8");
                 Assert.Equal(11, app.Rows.Count);
 
@@ -65,6 +70,17 @@ namespace M3U8.Tests
 
                 Assert.Equal("共删除:3个片段", app.Status);
                 Assert.Equal(rows.Where(r => !r.StartsWith(ad)), app.Rows.Cast<ListViewItem>().Select(r => r.SubItems[5].Text));
+
+                // 留下的行用各自的密钥数据下载, XML 索引只列出它们
+                app.Get<ComboBox>("comboBox_mergeWay").SelectedIndex = 1;
+                string dir = app.SaveDir + app.Get<TextBox>("textBox_FileName").Text + "/";
+                app.Download();
+                Assert.Equal("下载完成!", app.Status);
+                var kept = new[] { 0, 1, 2, 3, 7, 8, 9, 10 };
+                var xml = new System.Xml.XmlDocument();
+                xml.Load(dir + Path.GetFileName(dir.TrimEnd('/')) + ".xml");
+                Assert.Equal(kept.Select(i => "第" + i.ToString("00") + "片段.ts"), xml.DocumentElement.SelectNodes("Ts").Cast<System.Xml.XmlNode>().Select(n => n.InnerText));
+                Assert.All(kept, i => Assert.Equal(Data.Plain(i), File.ReadAllBytes(dir + "第" + i.ToString("00") + "片段.ts")));
             }
         }
 
@@ -94,6 +110,7 @@ namespace M3U8.Tests
             using (var server = new TestServer())
             using (var app = new App(isMy: true))
             {
+                app.Parse(server.Playlist(new[] { Data.Plain(1) }));
                 string file = app.SaveDir + "local.m3u8";
                 File.WriteAllText(file, Data.Playlist(new[] { server.Root + "v/a.ts", server.Root + "v/b.ts" }));
                 Button start = app.Get<Button>("button_Analysis");
@@ -105,6 +122,7 @@ namespace M3U8.Tests
 
                 Assert.Equal(new[] { server.Root + "v/a.ts", server.Root + "v/b.ts" }, app.Rows.Cast<ListViewItem>().Select(r => r.SubItems[5].Text));
                 Assert.Equal("开始下载", start.Text);
+                Assert.Matches("^TS_[0-9]+$", app.Get<TextBox>("textBox_FileName").Text);
             }
         }
     }

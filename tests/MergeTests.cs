@@ -55,16 +55,21 @@ namespace M3U8.Tests
         }
 
         /// <summary>填好保存目录和文件名, 开始合并并等它结束</summary>
-        private static string StartMerge(App app, int mode, Action whileRunning = null)
+        private static string StartMerge(App app, int mode, Action whileRunning = null, string name = "out.ts")
         {
             app.GetMerge<TextBox>("textBox1").Text = app.SaveDir;
-            app.GetMerge<TextBox>("textBox2").Text = "out.ts";
+            app.GetMerge<TextBox>("textBox2").Text = name;
             app.GetMerge<ComboBox>("comboBox2").SelectedIndex = mode;
             app.GetMerge<Button>("button9").PerformClick();
-            App.WaitFor(() => !app.GetMerge<Button>("button9").Enabled, 10);
-            if (whileRunning != null) whileRunning();
-            App.WaitFor(() => app.GetMerge<Button>("button9").Enabled);
-            return app.SaveDir + "out.ts";
+            if (whileRunning != null)
+            {
+                App.WaitFor(() => !app.GetMerge<Button>("button9").Enabled, 10);
+                whileRunning();
+            }
+            // 合并线程结束前已把按钮恢复, 短的合并可能在两次查看之间就做完了
+            Thread worker = app.GetMerge<Thread>("threadTarget");
+            App.WaitFor(() => !worker.IsAlive);
+            return app.SaveDir + name;
         }
 
         [Fact]
@@ -96,7 +101,7 @@ namespace M3U8.Tests
         }
 
         [Fact]
-        public void DirectWriteJoinsFilesInListOrder()
+        public void DirectWriteJoinsFilesInListOrderTwiceInOneWindow()
         {
             using (var app = new App())
             {
@@ -107,6 +112,11 @@ namespace M3U8.Tests
 
                 string output = StartMerge(app, 1);
 
+                Assert.Equal("合并成功!", app.Status);
+                Assert.Equal(new[] { Data.Plain(1), Data.Plain(3), Data.Plain(2) }.SelectMany(b => b), File.ReadAllBytes(output));
+
+                // 同一窗口里的第二次合并
+                output = StartMerge(app, 1, name: "second.ts");
                 Assert.Equal("合并成功!", app.Status);
                 Assert.Equal(new[] { Data.Plain(1), Data.Plain(3), Data.Plain(2) }.SelectMany(b => b), File.ReadAllBytes(output));
             }

@@ -98,5 +98,24 @@ namespace M3U8.Tests
                 Assert.Equal("准备就绪", app.Status);
             }
         }
+        [Fact]
+        public void ClearThenParseShowsOnlyTheNewHeaderAndName()
+        {
+            using (var server = new TestServer())
+            using (var app = new App())
+            {
+                server.Add("a/index.m3u8", Data.Playlist(new[] { "x.ts" }));
+                server.Add("a/x.ts", Data.Plain(1));
+                app.Parse(server.Root + "a/index.m3u8");
+                Assert.Single(app.Rows);
+                app.Get<Button>("button_Stop").PerformClick();
+                Assert.Empty(app.Rows);
+
+                app.Parse(server.Playlist(new[] { Data.Plain(1) }));
+
+                Assert.Equal(server.Root + "v/", app.Get<TextBox>("textBox_Header").Text);
+                Assert.Matches("^TS_[0-9]+$", app.Get<TextBox>("textBox_FileName").Text);
+            }
+        }
     }
 }

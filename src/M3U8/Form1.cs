@@ -1562,14 +1562,16 @@ namespace M3U8
                 }
                 else if (button_Stop.Text.Equals("清空"))
                 {
-                    // Clearing discards the list, tsList and the downloader list, and returns to
-                    // the parse state.
+                    // Clearing discards the list, tsList, the downloader list and the Header and
+                    // file name boxes, and returns to the parse state.
                     if (Widget.List.Items.Count < 1) return;
                     doubleBufferListView1.Items.Clear();
                     tsList.Clear();
                     HttpFile.Clear();
                     errorFrequency = 0;
                     button_Analysis.Text = "开始解析";
+                    textBox_Header.Text = string.Empty;
+                    textBox_FileName.Text = string.Empty;
                     Widget.Ssp.Invoke(PSetTxt, new object[] { 1, "准备就绪" });
                     SetAlbum();
                 }
@@ -1645,7 +1647,7 @@ namespace M3U8
                     }
                     else
                     {
-                        RequestHeader._Referer = m4a.Substring(0, index - 1);
+                        RequestHeader._Referer = m4a.Substring(0, index + 1);
                     }
                 }
                 text = textBox_Host.Invoke(textSetTxt, new object[] { this.textBox_Host, null }).ToString();
@@ -2047,6 +2049,7 @@ namespace M3U8
                     // Same steps as startAnalysis, but on the UI thread with the file content. The
                     // address box still fills urlTxt and the request headers.
                     string sourceTxt = File.ReadAllText(openFileDialog1.FileName);
+                    textBox_FileName.Text = string.Empty;
                     Sharing.setTips("开始解析M3U8");
                     button_Analysis.Invoke(ButtonEnabled, new object[] { button_Analysis, false });
                     Widget.Ssp.Invoke(PSetTxt, new object[] { 1, "正在提取目录,请稍候..." });
@@ -2134,6 +2137,7 @@ namespace M3U8
             if (Widget.List.SelectedItems.Count < 1) return;
             int id = this.doubleBufferListView1.SelectedIndices[0];
             doubleBufferListView1.Items.RemoveAt(id);
+            tsList.RemoveAt(id);
         }
 
         private void groupBox1_Enter(object sender, EventArgs e)
@@ -2204,6 +2208,7 @@ namespace M3U8
                         if (Items[i].SubItems[5].Text.IndexOf(sList[id].domainName) > -1)
                         {
                             Widget.List.Items.RemoveAt(i);
+                            tsList.RemoveAt(i);
 
                         }
                     }

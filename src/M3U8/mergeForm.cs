@@ -547,6 +547,11 @@ namespace M3U8
 			comboBox1.SelectedIndex = 0;
 			comboBox2.SelectedIndex = 0;
 			BindingCallbackFunction();
+			// Merge threads Invoke the hidden label2 and progressBar1. Their handles are created
+			// here on the UI thread, or the first merge thread would own them and the next
+			// merge's Invoke would wait forever.
+			IntPtr handle = label2.Handle;
+			handle = progressBar1.Handle;
 			doubleBufferListView1.ListViewItemSorter = lvwColumnSorter;
 			textBox1.Text = Sharing.StartupPath();
 		}
