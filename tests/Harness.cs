@@ -229,17 +229,6 @@ namespace M3U8.Tests
             timer.Start();
         }
 
-        /// <summary>等程序弹出的消息框出现, 关掉它并返回它的文本</summary>
-        public static string CloseMessageBox(int seconds = 60)
-        {
-            Form box = null;
-            WaitFor(() => (box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible)) != null, seconds);
-            string text = Field<string>(box, "msgbox_text");
-            box.BeginInvoke((MethodInvoker)delegate { Field<Button[]>(box, "buttons")[0].PerformClick(); });
-            WaitFor(() => !box.Visible);
-            return text;
-        }
-
         public void Dispose()
         {
             closer.Stop();

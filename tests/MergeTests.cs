@@ -110,15 +110,16 @@ namespace M3U8.Tests
                 Select(app, 2);
                 app.GetMerge<Button>("button5").PerformClick();
 
+                var joined = new[] { Data.Plain(1), Data.Plain(3), Data.Plain(2) }.SelectMany(b => b);
                 string output = StartMerge(app, 1);
 
                 Assert.Equal("合并成功!", app.Status);
-                Assert.Equal(new[] { Data.Plain(1), Data.Plain(3), Data.Plain(2) }.SelectMany(b => b), File.ReadAllBytes(output));
+                Assert.Equal(joined, File.ReadAllBytes(output));
 
                 // 同一窗口里的第二次合并
                 output = StartMerge(app, 1, name: "second.ts");
                 Assert.Equal("合并成功!", app.Status);
-                Assert.Equal(new[] { Data.Plain(1), Data.Plain(3), Data.Plain(2) }.SelectMany(b => b), File.ReadAllBytes(output));
+                Assert.Equal(joined, File.ReadAllBytes(output));
             }
         }
 
