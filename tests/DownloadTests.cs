@@ -9,16 +9,19 @@ namespace M3U8.Tests
     public class DownloadTests
     {
         [Fact]
-        public void EachSegmentIsDecryptedWithItsOwnSerialNumberIv()
+        public void EachSegmentIsDecryptedWithItsMediaSequenceIvAndItsRelativeRotatingKey()
         {
             using (var server = new TestServer())
             using (var app = new App())
             {
                 var plain = new[] { Data.Plain(1), Data.Plain(2), Data.Plain(3) };
-                var ivs = new[] { "1000000000000000", "2000000000000000", "3000000000000000" };
-                server.Add("v/key.key", Data.Key);
-                server.Add("v/index.m3u8", Data.Playlist(new[] { "s1.ts", "s2.ts", "s3.ts" }, "#EXT-X-KEY:METHOD=AES-128,URI=\"key.key\""));
-                for (int i = 0; i < 3; i++) server.Add("v/s" + (i + 1) + ".ts", Data.Encrypt(plain[i], Data.Key, ivs[i]));
+                const string key2 = "fedcba9876543210";
+                server.Add("v/k1.key", Data.Key);
+                server.Add("v/k2.key", key2);
+                // 列表没给 IV, 片段的序列号从 9 起; 第三片换成相对地址的第二个密钥
+                server.Add("v/index.m3u8", "#EXTM3U\n#EXT-X-TARGETDURATION:10\n#EXT-X-MEDIA-SEQUENCE:9\n#EXT-X-KEY:METHOD=AES-128,URI=\"k1.key\"\n"
+                    + "#EXTINF:10.0,\ns1.ts\n#EXTINF:10.0,\ns2.ts\n#EXT-X-KEY:METHOD=AES-128,URI=\"k2.key\"\n#EXTINF:10.0,\ns3.ts\n#EXT-X-ENDLIST\n");
+                for (int i = 0; i < 3; i++) server.Add("v/s" + (i + 1) + ".ts", Data.Encrypt(plain[i], i < 2 ? Data.Key : key2, 9 + i));
 
                 app.Parse(server.Root + "v/index.m3u8");
                 app.Download();
@@ -26,6 +29,28 @@ namespace M3U8.Tests
                 string joined = app.SaveDir + app.Get<TextBox>("textBox_FileName").Text + ".ts";
                 Assert.Equal("下载完成!", app.Status);
                 Assert.Equal(plain.SelectMany(p => p), File.ReadAllBytes(joined));
+            }
+        }
+
+        [Fact]
+        public void SegmentThatFailsToDecryptCountsAsFailed()
+        {
+            using (var server = new TestServer())
+            using (var app = new App())
+            {
+                server.Add("v/key.key", Data.Key);
+                server.Add("v/index.m3u8", Data.Playlist(new[] { "s0.ts", "s1.ts" }, "#EXT-X-KEY:METHOD=AES-128,URI=\"key.key\""));
+                server.Add("v/s0.ts", Data.Encrypt(Data.Plain(1), Data.Key, 0));
+                // 3000 字节不是 AES 块长的整数倍, 解不开
+                server.Add("v/s1.ts", Data.Plain(2));
+                app.Parse(server.Root + "v/index.m3u8");
+                string name = app.Get<TextBox>("textBox_FileName").Text;
+                app.Download();
+
+                App.WaitFor(() => app.MessageBoxes.Contains("合并视频无法进行!原因:1个片段下载失败."));
+                Assert.Equal("完成", app.Rows[0].SubItems[4].Text);
+                Assert.Equal("下载失败", app.Rows[1].SubItems[4].Text);
+                Assert.False(File.Exists(app.SaveDir + name + ".ts"));
             }
         }
         [Fact]
@@ -154,10 +179,11 @@ namespace M3U8.Tests
             using (var app = new App())
             {
                 app.Parse(server.Playlist(Enumerable.Range(1, 6).Select(i => Data.Plain(i, 40000)).ToArray()));
-                server.ChunkDelay = 100;
+                server.ChunkDelay = 1000;
                 Button start = app.Get<Button>("button_Analysis"), stop = app.Get<Button>("button_Stop");
                 start.PerformClick();
-                App.WaitFor(() => app.Rows.Cast<ListViewItem>().Any(r => r.SubItems[4].Text == "下载中"), 10);
+                // 片段的第一块要等一秒, 停止时还没有收到字节
+                App.WaitFor(() => server.Requests.Any(r => r.StartsWith("GET v/p")), 10);
                 Assert.True(Widget.totalProgressBar.Visible);
                 Assert.Equal("停止", stop.Text);
 
@@ -165,6 +191,7 @@ namespace M3U8.Tests
                 App.WaitFor(() => app.Status == "已停止");
                 Assert.True(start.Enabled);
                 Assert.Contains(app.Rows.Cast<ListViewItem>(), r => r.SubItems[4].Text == "终止");
+                Assert.DoesNotContain(app.Rows.Cast<ListViewItem>(), r => r.SubItems[4].Text == "下载失败");
                 Assert.False(Widget.totalProgressBar.Visible);
 
                 Assert.Equal("清空", stop.Text);

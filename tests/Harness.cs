@@ -24,7 +24,7 @@ namespace M3U8.Tests
         private readonly Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
         /// <summary>收到的请求: "方法 路径 User-Agent Referer"</summary>
         public readonly List<string> Requests = new List<string>();
-        /// <summary>大于 0 时片段每 1KB 停顿这么多毫秒</summary>
+        /// <summary>大于 0 时片段的每 1KB(包括第一块)之前停顿这么多毫秒</summary>
         public int ChunkDelay;
         public readonly string Root;
 
@@ -82,7 +82,7 @@ namespace M3U8.Tests
                         int step = (ChunkDelay > 0 && path.EndsWith(".ts")) ? 1024 : body.Length;
                         for (int i = 0; i < body.Length; i += step)
                         {
-                            if (i > 0) Thread.Sleep(ChunkDelay);
+                            Thread.Sleep(ChunkDelay);
                             context.Response.OutputStream.Write(body, i, Math.Min(step, body.Length - i));
                         }
                     }
@@ -247,13 +247,13 @@ namespace M3U8.Tests
     {
         public const string Key = "0123456789abcdef";
 
-        /// <summary>AES-128-CBC 加密, 密钥和 IV 都取文本的 UTF-8 字节, 与程序解密的方式一致</summary>
-        public static byte[] Encrypt(byte[] plain, string key, string iv)
+        /// <summary>AES-128-CBC 加密, 密钥取文本的 UTF-8 字节, IV 是序列号的 128 位大端表示(HLS 没给 IV 时的规则)</summary>
+        public static byte[] Encrypt(byte[] plain, string key, int sequence)
         {
             using (var aes = Aes.Create())
             {
                 aes.Key = Encoding.UTF8.GetBytes(key);
-                aes.IV = Encoding.UTF8.GetBytes(iv);
+                aes.IV = new byte[12].Concat(BitConverter.GetBytes(sequence).Reverse()).ToArray();
                 return aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length);
             }
         }

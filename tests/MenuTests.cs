@@ -60,9 +60,9 @@ namespace M3U8.Tests
                 rows.InsertRange(4, Enumerable.Range(0, 3).Select(i => ad + "ad/" + i + ".ts"));
                 server.Add("v/key.key", Data.Key);
                 server.Add("v/index.m3u8", Data.Playlist(rows, "#EXT-X-KEY:METHOD=AES-128,URI=\"key.key\""));
-                // 列表没给 IV 时按行的序号生成, 序号从 1 数起
+                // 列表没给 IV 时用片段的媒体序列号, 没有 EXT-X-MEDIA-SEQUENCE 时从 0 数起
                 for (int i = 0; i < rows.Count; i++)
-                    server.Add(rows[i].Replace(server.Root, ""), Data.Encrypt(Data.Plain(i), Data.Key, string.Concat(BitConverter.GetBytes(i + 1)).PadRight(16, '0')));
+                    server.Add(rows[i].Replace(server.Root, ""), Data.Encrypt(Data.Plain(i), Data.Key, i));
                 app.Parse(server.Root + "v/index.m3u8");
                 Assert.Equal(11, app.Rows.Count);
 
@@ -101,6 +101,13 @@ namespace M3U8.Tests
 
                 Click(app, "删除选中项ToolStripMenuItem");
                 Assert.Equal(new[] { "第0片段", "第2片段" }, app.Rows.Cast<ListViewItem>().Select(r => r.SubItems[1].Text));
+
+                // 之后的整体下载放进以文件名命名的目录, 即使这个目录早已存在
+                string dir = app.SaveDir + app.Get<TextBox>("textBox_FileName").Text + "/";
+                Directory.CreateDirectory(dir);
+                app.Get<ComboBox>("comboBox_mergeWay").SelectedIndex = 1;
+                app.Download();
+                Assert.Equal(new[] { "第0片段.ts", "第2片段.ts" }, Directory.GetFiles(dir, "*.ts").Select(Path.GetFileName).OrderBy(f => f));
             }
         }
 

@@ -55,9 +55,9 @@ namespace M3U8.Tests
         }
 
         /// <summary>填好保存目录和文件名, 开始合并并等它结束</summary>
-        private static string StartMerge(App app, int mode, Action whileRunning = null, string name = "out.ts")
+        private static string StartMerge(App app, int mode, Action whileRunning = null, string name = "out.ts", string folder = null)
         {
-            app.GetMerge<TextBox>("textBox1").Text = app.SaveDir;
+            app.GetMerge<TextBox>("textBox1").Text = folder ?? app.SaveDir;
             app.GetMerge<TextBox>("textBox2").Text = name;
             app.GetMerge<ComboBox>("comboBox2").SelectedIndex = mode;
             app.GetMerge<Button>("button9").PerformClick();
@@ -116,10 +116,11 @@ namespace M3U8.Tests
                 Assert.Equal("合并成功!", app.Status);
                 Assert.Equal(joined, File.ReadAllBytes(output));
 
-                // 同一窗口里的第二次合并
-                output = StartMerge(app, 1, name: "second.ts");
+                // 同一窗口里再合并到同名文件, 保存目录手输时不带结尾的分隔符: 旧文件被替换
+                output = StartMerge(app, 1, folder: app.SaveDir.TrimEnd('/'));
                 Assert.Equal("合并成功!", app.Status);
                 Assert.Equal(joined, File.ReadAllBytes(output));
+                Assert.False(File.Exists(app.SaveDir.TrimEnd('/') + "out.ts"));
             }
         }
 
@@ -131,8 +132,8 @@ namespace M3U8.Tests
                 var plain = Data.Video(2);
                 app.ShowMergePage();
                 string dir = AddFiles(app, new Dictionary<string, byte[]> {
-                    { "a.ts", Data.Encrypt(plain[0], Data.Key, "0000000000000000") },
-                    { "b.ts", Data.Encrypt(plain[1], Data.Key, "1000000000000000") } });
+                    { "a.ts", Data.Encrypt(plain[0], Data.Key, 0) },
+                    { "b.ts", Data.Encrypt(plain[1], Data.Key, 1) } });
                 app.GetMerge<CheckBox>("checkBox2").Checked = true;
                 app.GetMerge<TextBox>("textBox_key").Text = Data.Key;
 

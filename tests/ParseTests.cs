@@ -28,6 +28,21 @@ namespace M3U8.Tests
             }
         }
         [Fact]
+        public void PlaylistAtAddressWithoutPathIsRead()
+        {
+            using (var server = new TestServer())
+            using (var app = new App())
+            {
+                server.Add("", Data.Playlist(new[] { server.Root + "v/a.ts", server.Root + "v/b.ts" }));
+                server.Add("v/a.ts", Data.Plain(1));
+
+                app.Parse(server.Root.TrimEnd('/'));
+
+                Assert.Equal(2, app.Rows.Count);
+                Assert.Equal("开始下载", app.Get<Button>("button_Analysis").Text);
+            }
+        }
+        [Fact]
         public void NestedPlaylistIsFollowed()
         {
             using (var server = new TestServer())

@@ -270,7 +270,7 @@ namespace Initialization
 
 
 
-            if (byteS[0] == 227 && byteS[1] == 128 && byteS[2] == 128)
+            if (byteS.Length > 2 && byteS[0] == 227 && byteS[1] == 128 && byteS[2] == 128)
 
             {
 
@@ -280,7 +280,7 @@ namespace Initialization
 
             }
 
-            else if (byteS[0] == 13 && byteS[1] == 10 && byteS[2] == 45)
+            else if (byteS.Length > 2 && byteS[0] == 13 && byteS[1] == 10 && byteS[2] == 45)
 
             {
 
@@ -290,7 +290,7 @@ namespace Initialization
 
             }
 
-            else if (byteS[0] == 239 && byteS[1] == 187 && byteS[2] == 191)
+            else if (byteS.Length > 2 && byteS[0] == 239 && byteS[1] == 187 && byteS[2] == 191)
 
             {
 
@@ -613,9 +613,9 @@ namespace Initialization
 
 
 
-                // Matches the first "[name]" anywhere in the text, case-sensitively, not only at a
-                // line start.
-                int thisStratIndex = strFileText.IndexOf("[" + lpApplicationName + "]");
+                // Matches the first "[name]" anywhere in the text, ignoring case as the INI API
+                // does, not only at a line start.
+                int thisStratIndex = strFileText.IndexOf("[" + lpApplicationName + "]", StringComparison.OrdinalIgnoreCase);
 
                 if (thisStratIndex > -1)
 
@@ -625,9 +625,9 @@ namespace Initialization
 
                     string strParam = string.Empty;
 
-                    // The search starts at the header's ']'. A '[' inside a value of this section
-                    // therefore ends the section there.
-                    int nextStratIndex = strFileText.IndexOf("[", thisStratIndex + (len_char + 1));
+                    // The search starts at the header's ']' and looks for the next '[' at a line
+                    // start, so a '[' inside a value of this section does not end it.
+                    int nextStratIndex = strFileText.IndexOf("\n[", thisStratIndex + (len_char + 1));
 
 
 
@@ -718,11 +718,12 @@ namespace Initialization
 
                 string strFileText = File.ReadAllText(iniFilePath, Encoding.GetEncoding("gb2312"));
 
-                int thisStratIndex = strFileText.IndexOf("[" + lpApplicationName + "]");
+                int thisStratIndex = strFileText.IndexOf("[" + lpApplicationName + "]", StringComparison.OrdinalIgnoreCase);
 
 
 
-                int nextStratIndex = strFileText.IndexOf("[", thisStratIndex + (len_char + 1));
+                // The next section starts at a '[' at a line start; a '[' inside a value is not one.
+                int nextStratIndex = strFileText.IndexOf("\n[", thisStratIndex + (len_char + 1));
                 // Only the first occurrence from index 1 on is used.
                 int ingIndex = strFileText.IndexOf("LJT5478538908543521", 1);
 
@@ -735,7 +736,7 @@ namespace Initialization
 
 
                 // Returns false if the marker sits before the section header or its line ends past
-                // the next '[' found after the header.
+                // the next section header.
                 if (ingIndex < thisStratIndex || (nextStratIndex != -1 && secStartIndex > nextStratIndex))
 
                 {

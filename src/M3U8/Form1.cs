@@ -715,7 +715,8 @@ namespace M3U8
             sign = repair ? "(下载失败|等待)" : "(等待|失败|终止)";
             
             string savePath = this.textBox_saveFile.Text + Sharing.removeIllegalChar(this.textBox_FileName.Text);//保存路径
-            if (!Directory.Exists(savePath)) { urlTxt.savePath = savePath; Directory.CreateDirectory(urlTxt.savePath);}
+            urlTxt.savePath = savePath;
+            if (!Directory.Exists(savePath)) { Directory.CreateDirectory(urlTxt.savePath);}
             urlTxt.fileName = this.textBox_FileName.Text;
             // A retry keeps the count of finished rows and drops the failed ones, so the bar
             // resumes where it stood. For example, 40 processed with 3 failed resumes at 37.
@@ -739,7 +740,7 @@ namespace M3U8
                     
                 if (HttpFile.Count >= 1)
                 {
-                    foreach (HttpReadFile aa in HttpFile)
+                    foreach (HttpReadFile aa in HttpFile.ToArray())
                     {
 
                         if (File.Exists(aa._Path))
@@ -1087,9 +1088,10 @@ namespace M3U8
                 {
                     for (int i = 0; i < len; i++)
                     {
-                        // The concat list has one "file '...'" line per row, using ".ts" names
-                        // from the title column. List order fixes the order of the joined video.
-                        tsPath = urlTxt.savePath + "\\" + Widget.List.Invoke(getLvItemsDelegate, new object[] { i, 1 }).ToString() + ".ts";
+                        // The concat list has one "file '...'" line per row, using the title
+                        // column and the extension the segment was saved with. List order fixes
+                        // the order of the joined video.
+                        tsPath = urlTxt.savePath + "\\" + Widget.List.Invoke(getLvItemsDelegate, new object[] { i, 1 }).ToString() + getExtension(Widget.List.Invoke(getLvItemsDelegate, new object[] { i, 5 }).ToString()).Replace("~", "");
                         concat.Append(string.Format("file '{0}'\r\n", tsPath));
                     }
 
@@ -2187,7 +2189,7 @@ namespace M3U8
                     {
                         sList[id].entryNumber++;
                     }
-                    Widget.totalProgressBar.Value = ((int)i / Items.Count) * 100;
+                    Widget.totalProgressBar.Value = i * 100 / Items.Count;
                 }
                 // The host with the fewest rows is removed, taking the first on a tie. With fewer
                 // than 2 hosts nothing is removed.

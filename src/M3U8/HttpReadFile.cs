@@ -238,8 +238,9 @@ namespace M3U8
                 }
                 if (numBytesRead > 0)
                 {
-                    // Asks for the bytes from this offset to the end. Together with
-                    // FileMode.Append below, the new data continues the partial file on disk.
+                    // Asks for the bytes from this offset to the end. When the server answers
+                    // 206, FileMode.Append below continues the partial file on disk; a full
+                    // answer replaces it.
                     req.AddRange(numBytesRead);
                 }
                 res = (HttpWebResponse)req.GetResponse();
@@ -250,7 +251,7 @@ namespace M3U8
                 // that touch Windows Forms controls must marshal to the UI thread.
                 schedule(this, DownloadState, id, 0);
                 reader = res.GetResponseStream();
-                writer = new FileStream(Path, FileMode.Append);
+                writer = new FileStream(Path, res.StatusCode == HttpStatusCode.PartialContent ? FileMode.Append : FileMode.Create);
                 byte[] bts = new byte[1024];
                 int bytesRead = reader.Read(bts, 0, bts.Length);
                 while (bytesRead > 0)
@@ -280,7 +281,9 @@ namespace M3U8
                 {
                     DownloadState = 0;
                 }
-                else if (totalDownloadedByte < totalBytes)
+                // totalBytes is this run's length, so only this run's bytes are compared; the
+                // bytes of earlier runs are the resume offset numBytesRead.
+                else if (totalDownloadedByte - numBytesRead < totalBytes)
                 {
                     DownloadState = -1;//文件下载失败
                 }
@@ -319,9 +322,9 @@ namespace M3U8
                 {
                     res.Close();
                 }
-                // A run that has written no bytes at all counts as failed, even after Stop, so it
-                // goes through the retry path.
-                DownloadState = totalDownloadedByte > 0 ? DownloadState : (sbyte)-1;
+                // A run that has written no bytes at all counts as failed, so it goes through the
+                // retry path. After Stop it counts as stopped.
+                DownloadState = stop ? (sbyte)0 : totalDownloadedByte > 0 ? DownloadState : (sbyte)-1;
                 // With retry at 2, alreadyRetry goes 0, 1, 2, 3 before it exceeds retry. A failing
                 // segment therefore gets four attempts in all before -1 is reported.
                 if (DownloadState > -1 || alreadyRetry > retry)
@@ -372,8 +375,8 @@ namespace M3U8
         /// </summary>
         public void Pause()
         {
-            // Only a state of 2 can be paused.
-            if (DownloadState == 2)
+            // A running download can be paused: 4 before any resume, 2 after one.
+            if (DownloadState == 2 || DownloadState == 4)
             {
                 DownloadState = 1;
             }
@@ -432,12 +435,13 @@ namespace M3U8
                         Path = PATH;
                         return;
                     }
-                    // Any decryption error comes back as an empty array, and then the encrypted
-                    // bytes are kept under the final name.
+                    // Any decryption error comes back as an empty array, and then the download
+                    // counts as failed and stays under its download name.
                     buffer = AESDecryptByte(buffer, key, IvValue);
                     if (buffer.Length < 1)
                     {
-                        File.Move(Path, PATH);
+                        DownloadState = -1;
+                        return;
                     }
                     else
                     {
@@ -451,6 +455,7 @@ namespace M3U8
             catch (Exception ex)
             {
                 Sharing.WriteBug(string.Format("发生位置:修改文件名,原因:{0}", ex.Message));
+                DownloadState = -1;
             }
         }
 
@@ -466,11 +471,12 @@ namespace M3U8
             try
             {
                 byte[] toEncryptArray = DataByteS;
-                // Key and IV are the UTF-8 bytes of the strings. The key must come to 16, 24 or 32
-                // bytes and the IV to 16; otherwise the setter throws and an empty array is
-                // returned.
+                // The key is the UTF-8 bytes of its string. The IV is the bytes of its hex digits
+                // when written as "0x..." (as in a playlist's IV attribute), else the UTF-8 bytes
+                // of its string. The key must come to 16, 24 or 32 bytes and the IV to 16;
+                // otherwise the setter throws and an empty array is returned.
                 byte[] secretKeys = System.Text.Encoding.UTF8.GetBytes(secretKey);
-                byte[] Iv = System.Text.Encoding.UTF8.GetBytes(IvString);
+                byte[] Iv = IvString.StartsWith("0x", StringComparison.OrdinalIgnoreCase) ? System.Runtime.Remoting.Metadata.W3cXsd2001.SoapHexBinary.Parse(IvString.Substring(2)).Value : System.Text.Encoding.UTF8.GetBytes(IvString);
                 mStream = new MemoryStream(toEncryptArray);
                 aes = new RijndaelManaged();
                 aes.Mode = System.Security.Cryptography.CipherMode.CBC;

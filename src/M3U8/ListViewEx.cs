@@ -138,8 +138,8 @@ namespace M3U8
                     g.DrawRectangle(pen, rectInner);
                 }
                 ///绘制百分比样式
+                using (var sf = new StringFormat())
                 {
-                    var sf = new StringFormat();
                     sf.Alignment = sf.LineAlignment = StringAlignment.Center;
                     sf.Trimming = StringTrimming.EllipsisCharacter;
                     rectInner = new Rectangle(rect.Left + 1, rect.Top + 1, rect.Width - 2, rect.Height - 2);

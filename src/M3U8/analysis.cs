@@ -113,6 +113,7 @@ namespace M3U8
             {
                 if (RequestHeaders == null)
                 {
+                    RequestHeaders = new readHtml.RequestHeaders_class();
                     RequestHeaders._Referer = url.urlTxt;
                 }
                 Sharing.setTips("已发出请求");
@@ -178,7 +179,9 @@ namespace M3U8
                         return Catalog;
                     }
 
-                    int serialNumbers = 0;
+                    // 没有IV时向量取片段的媒体序列号,第一个片段的序号是EXT-X-MEDIA-SEQUENCE(缺省为0)
+                    string mediaSequence = Sharing.RegexGetText(M3U8Txt, @"EXT-X-MEDIA-SEQUENCE:(\d+)", 1);
+                    int serialNumbers = (mediaSequence == String.Empty ? 0 : Convert.ToInt32(mediaSequence)) - 1;
                     struct_KEY newKEY = new struct_KEY();
                     newKEY.m3u8Url = url.urlTxt;
                     newKEY.keyUrl = String.Empty;
@@ -226,8 +229,8 @@ namespace M3U8
                             // 会把首尾的文本过滤掉
                             if (Title.Length >= 1)
                             {
-                                // Counts accepted segments only, starting at 1; the count is the
-                                // IV fallback below.
+                                // Counts accepted segments only, starting at the media sequence
+                                // number; the count is the IV fallback below.
                                 serialNumbers++;
                                 Catalog_Struct TS = new Catalog_Struct();
                                 TS.title = serialNumbers.ToString();
@@ -290,8 +293,10 @@ namespace M3U8
                     url.analysisIsSuccess = false;
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                Sharing.WriteBug(String.Format("发生位置:解析目录,原因:{0}", ex.Message));
+                url.analysisIsSuccess = false;
             }
             return Catalog;
         }
@@ -446,7 +451,10 @@ namespace M3U8
                         {
                             // Probing uses the struct_KEY overload, whose base is defectUrl and
                             // whose playlist address is m3u8Url.
-                            keyUrl = getHeaderHead(AES, keyUrl, out url_2, out isSuccess) + keyUrl;
+                            // url_2 keeps the base, not the key's full address, so that later
+                            // relative key addresses are joined to it.
+                            url_2 = getHeaderHead(AES, keyUrl, out temp, out isSuccess);
+                            keyUrl = url_2 + keyUrl;
                         }
                         //判断密钥是否是缺少头地址
                         if (Sharing.RegexGetText(keyUrl, @"(https{0,1}://.*?)", 1) == String.Empty)
@@ -631,6 +639,7 @@ namespace M3U8
             {
                 if (RequestHeaders == null)
                 {
+                    RequestHeaders = new readHtml.RequestHeaders_class();
                     RequestHeaders._Referer = url.urlTxt;
                 }
                 Sharing.setTips("已发出请求");
@@ -681,7 +690,9 @@ namespace M3U8
                         return Catalog;
                     }
 
-                    int serialNumbers = 0;
+                    // 没有IV时向量取片段的媒体序列号,第一个片段的序号是EXT-X-MEDIA-SEQUENCE(缺省为0)
+                    string mediaSequence = Sharing.RegexGetText(M3U8Txt, @"EXT-X-MEDIA-SEQUENCE:(\d+)", 1);
+                    int serialNumbers = (mediaSequence == String.Empty ? 0 : Convert.ToInt32(mediaSequence)) - 1;
                     struct_KEY newKEY = new struct_KEY();
                     newKEY.m3u8Url = url.urlTxt;
                     newKEY.keyUrl = String.Empty;
@@ -755,8 +766,10 @@ namespace M3U8
                     url.analysisIsSuccess = false;
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                Sharing.WriteBug(String.Format("发生位置:解析目录,原因:{0}", ex.Message));
+                url.analysisIsSuccess = false;
             }
             return Catalog;
         }
@@ -773,20 +786,21 @@ namespace M3U8
             StringBuilder IV = new StringBuilder();
             //序号 转为字节集 合并到向量集上
             byte[] bytes = BitConverter.GetBytes(SerialNumber);
-            // Appends the decimal text of each of the 4 bytes in the order BitConverter gives
-            // them, then pads with "0" to 16 characters. Example: 5 gives "5000000000000000"; 300
-            // gives bytes 44,1,0,0, so "44100" plus eleven "0".
-            for (int i = 0; i < bytes.Length; i++)
+            // The IV is the number as a 128-bit big-endian value, written like the playlist's
+            // IV=0x... attribute. The 4 bytes go from the most significant one as two hex digits
+            // each, then "0" pads on the left to 32 digits. Example: 300 gives "0x" plus
+            // "0000000000000000000000000000012C".
+            for (int i = bytes.Length - 1; i >= 0; i--)
             {
-                IV.Append(bytes[i].ToString());
+                IV.Append(bytes[i].ToString("X2"));
             }
             //剩余长度补0
-            int sCount = 16 - IV.Length;
+            int sCount = 32 - IV.Length;
             for (int i = 0; i < sCount; i++)
             {
-                IV.Append("0");
+                IV.Insert(0, "0");
             }
-            return IV.ToString();
+            return "0x" + IV.ToString();
         }
         #endregion 转换片序号到向量
 

@@ -925,7 +925,7 @@ namespace M3U8
 					b = false;
 					errorTxt = "密钥不能为空!";
 				}
-				else if ((comboBox1.SelectedIndex == 1) && textBox_IV.Text.Length < 12)
+				else if ((comboBox1.SelectedIndex == 1) && textBox_IV.Text.Length < 16)
 				{
 					b = false;
 					errorTxt = "IV不能为空!";
@@ -962,11 +962,11 @@ namespace M3U8
 				}
 				else if (mergeParameter.mergeWay == 0)
 				{
-					crucialWork = ffmpeg_merge1(mergeParameter.savePath + mergeParameter.saveFileName, mergeParameter.tsPath);
+					crucialWork = ffmpeg_merge1(Path.Combine(mergeParameter.savePath, mergeParameter.saveFileName), mergeParameter.tsPath);
 				}
 				else if (mergeParameter.mergeWay == 1)
 				{
-					crucialWork = amalgamateFile(mergeParameter.savePath + mergeParameter.saveFileName, mergeParameter.tsPath);
+					crucialWork = amalgamateFile(Path.Combine(mergeParameter.savePath, mergeParameter.saveFileName), mergeParameter.tsPath);
 				}
 				if (this.stop)
 				{
@@ -1034,6 +1034,8 @@ namespace M3U8
 				}
 				if (TsDescription.Length > 5) {
 					File.WriteAllText(tempFilePath, TsDescription.ToString());
+					// An old output of the same name would pass the check below even if ffmpeg fails.
+					File.Delete(savePath);
 					string Parameter = string.Format("-y -f concat -i \"{0}\" -c copy \"{1}\"", tempFilePath, savePath);
 					Pipeline.pipeline.run(Sharing.ffmpegPath, Parameter, ProcessWindowStyle.Hidden, true);
 				}
@@ -1104,8 +1106,8 @@ namespace M3U8
 		/// <summary>
 		/// Writes decrypted copies into a sibling folder named "[解密]" plus the name of the first
 		/// segment's folder. Every copy goes there, even when segments come from different folders.
-		/// Only segments that decrypt to non-empty data are returned. Any exception clears the
-		/// list, so startMerge then sees fewer than two paths and reports an error.
+		/// A segment that decrypts to no data, like any exception, clears the list, so startMerge
+		/// then sees fewer than two paths and reports an error.
 		/// </summary>
 		private List<string> decrypt1(struct_mergeParameter mergeParameter)
 		{
@@ -1155,6 +1157,12 @@ namespace M3U8
 							File.WriteAllBytes(tempValue2, byteData);
 							TsPath2.Add(tempValue2);
 						}
+						else
+						{
+							// A segment that fails to decrypt fails the whole merge.
+							TsPath2.Clear();
+							break;
+						}
 						// For example, segment 1 of 3 gives 33.3, which becomes 33. The last
 						// segment always gives 100.
 						sTemp = (i + 1) / (double)TsPath.Count * 100;
@@ -1181,31 +1189,31 @@ namespace M3U8
 		}
 		
 		/// <summary>
-		/// Builds a 16-character IV text from a segment's 0-based position. The four little-endian
-		/// bytes of the int are written as decimal numbers and then padded with '0' on the right.
-		/// For example, 1 gives bytes 1,0,0,0, which become "1000" and then "1000000000000000". 300
-		/// gives bytes 44,1,0,0, which become "44100" plus eleven zeros. The text is only ASCII
-		/// digits, so its UTF-8 form is exactly 16 bytes, which is the AES block size.
+		/// Builds an IV text from a segment's 0-based position: the position as a 128-bit
+		/// big-endian value, written as "0x" and 32 hex digits. The four bytes of the int go from
+		/// the most significant one, and '0' pads on the left. For example, 300 gives "0x" plus
+		/// "0000000000000000000000000000012C". AESDecryptByte reads such a text as 16 bytes.
 		/// </summary>
 		private string SerialNumberToIv(int SerialNumber)
 		{
 			StringBuilder str = new StringBuilder();
 			byte[] temp = BitConverter.GetBytes(SerialNumber);
-			for (int i = 0; i < temp.Length; i++)
+			for (int i = temp.Length - 1; i >= 0; i--)
 			{
-				str.Append(temp[i].ToString());
+				str.Append(temp[i].ToString("X2"));
 			}
-			int count = 16 - str.Length;
+			int count = 32 - str.Length;
 			for (int i = 0; i < count; i++)
 			{
-				str.Append("0");
+				str.Insert(0, "0");
 			}
-			return str.ToString();
+			return "0x" + str.ToString();
 		}
 		
 		/// <summary>
-		/// Decrypts a whole segment with AES-CBC and PKCS7 padding. Key and IV are the UTF-8 bytes
-		/// of the given text. Any failure, such as a bad padding or a key or IV of the wrong byte
+		/// Decrypts a whole segment with AES-CBC and PKCS7 padding. The key is the UTF-8 bytes of its
+		/// text; the IV is the bytes of its hex digits when written as "0x...", else the UTF-8 bytes
+		/// of its text. Any failure, such as a bad padding or a key or IV of the wrong byte
 		/// length, is swallowed and returns an empty array. Callers treat that empty result as "not
 		/// decrypted".
 		/// </summary>
@@ -1219,7 +1227,7 @@ namespace M3U8
 			{
 				byte[] message = DataByteS;
 				byte[] Key = System.Text.Encoding.UTF8.GetBytes(secretKey);
-				byte[] Iv = System.Text.Encoding.UTF8.GetBytes(IvString);
+				byte[] Iv = IvString.StartsWith("0x", StringComparison.OrdinalIgnoreCase) ? System.Runtime.Remoting.Metadata.W3cXsd2001.SoapHexBinary.Parse(IvString.Substring(2)).Value : System.Text.Encoding.UTF8.GetBytes(IvString);
 				mStream = new MemoryStream(message);
 				aesProvider = new RijndaelManaged();
 				aesProvider.Mode = CipherMode.CBC;
@@ -1281,8 +1289,8 @@ namespace M3U8
 			try {
 				double sTemp = 0.0;
 				label2.Invoke(this.labelVisible, this.label2, true, "正在合并请稍候....");
-				// Append mode adds to any existing file of the same name rather than replacing it.
-				Wfile = new FileStream(savePath, FileMode.Append);
+				// Create mode replaces any existing file of the same name.
+				Wfile = new FileStream(savePath, FileMode.Create);
 				int k = 0;
 				foreach (string path in TsPath) {
 					// Segments that no longer exist are skipped. Progress counts only the files

@@ -179,11 +179,13 @@ namespace Pipeline
             {
                 if (process.Start())
                 {
-                    // The fixed line is written to stdin before reading. All of stdout is read
-                    // first, then stderr is appended, so the result keeps that order.
+                    // The fixed line is written to stdin before reading. stderr is read on its own
+                    // task while stdout is read here, so a full pipe cannot block the child; the
+                    // result is all of stdout, then stderr.
                     process.StandardInput.WriteLine(@"clearlocks -verbos");
+                    System.Threading.Tasks.Task<string> errorText = process.StandardError.ReadToEndAsync();
                     string outStr = process.StandardOutput.ReadToEnd();
-                    outStr += process.StandardError.ReadToEnd();
+                    outStr += errorText.Result;
                     returnMsg = outStr;
                 }
             }
@@ -215,9 +217,13 @@ namespace Pipeline
                 try
                 {
 
-                    pipeline_E._State = 2;
-                    pipeline_E._Text = e.Data;
-                    Schedule(this, pipeline_E);
+                    // The stdout and stderr readers share pipeline_E, so each report holds it.
+                    lock (pipeline_E)
+                    {
+                        pipeline_E._State = 2;
+                        pipeline_E._Text = e.Data;
+                        Schedule(this, pipeline_E);
+                    }
 
                 }
 
@@ -235,28 +241,31 @@ namespace Pipeline
 
             // Unlike stdout, the end-of-stream null is still reported as state -1 with empty text.
             // Schedule is outside the try, so subscriber exceptions escape from this handler.
-            pipeline_E._State = -1;
-            try
+            lock (pipeline_E)
             {
+                pipeline_E._State = -1;
+                try
+                {
 
 
-                pipeline_E._Text = e.Data == null ? "" : e.Data;
+                    pipeline_E._Text = e.Data == null ? "" : e.Data;
 
 
+                }
+
+                catch (System.Exception ex)
+                {
+                    LastError = ex.Message;
+                }
+                Schedule(this, pipeline_E);
             }
-
-            catch (System.Exception ex)
-            {
-                LastError = ex.Message;
-            }
-            Schedule(this, pipeline_E);
         }
         //进程结束判断
         private void pro_Exited(object sender, System.EventArgs e)
         {
-            process.CancelErrorRead();
-            process.CancelOutputRead();
-            isQuit = true;
+            // WaitForExit with no timeout also waits until both redirected streams are read to
+            // the end, so the last output lines are reported before the final state.
+            process.WaitForExit();
             // 3 means the process ended after Stop(); 0 means it exited on its own.
             if (stop == true)
             {
@@ -271,6 +280,7 @@ namespace Pipeline
             {
                 Schedule(this, pipeline_E);
             }
+            isQuit = true;
         }
         //停止进程
         public void Stop()
@@ -329,8 +339,9 @@ namespace Pipeline
                 if (process.Start())
                 {
                     process.StandardInput.WriteLine(@"clearlocks -verbos");
+                    System.Threading.Tasks.Task<string> errorText = process.StandardError.ReadToEndAsync();
                     string outStr = process.StandardOutput.ReadToEnd();
-                    outStr += process.StandardError.ReadToEnd();
+                    outStr += errorText.Result;
                     returnMsg = outStr;
                 }
             }
@@ -366,6 +377,8 @@ namespace Pipeline
                     // Blocks the calling thread until the process ends.
                     proc.WaitForExit();
                 }
+                // Releases the handle; a process still running is not affected.
+                proc.Close();
 
             }
             catch

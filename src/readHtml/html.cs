@@ -21,8 +21,8 @@ namespace readHtml
         /// <returns>Html代码</returns>
         public static string GetHtml_utf_8(string URL)
         {
-            // Called before every request. Each call adds the validation callback to the
-            // process-wide chain again.
+            // Called before every request. Each call sets the process-wide validation callback
+            // again.
             Util.SetCertificatePolicy();
             string strResult;
             var _with1 = (HttpWebRequest)WebRequest.Create(URL);
@@ -345,12 +345,14 @@ namespace readHtml
             try
             {
                 // This overwrites the caller's _Referer and, through its setter, _Host. A null
-                // RequestHeaders is caught here, returning "" with error still false.
+                // RequestHeaders is caught here, returning "" with error set.
                 RequestHeaders._Referer = strUrl;
                 result = GetUrlHtml(strUrl, RequestHeaders, null, cookie, nTimeOut, out error);
             }
-            catch
+            catch (Exception ex)
             {
+                error = true;
+                lastError = ex.Message;
             }
             return result;
         }
@@ -459,8 +461,8 @@ namespace readHtml
             return result;
         }
         /// <summary>
-        /// A null PostData or Headers throws inside the try and returns "". Failures here are not
-        /// written to lastError.
+        /// A null PostData or Headers throws inside the try and returns "". The failure's message
+        /// goes to lastError.
         /// </summary>
         public static string GetUrlHtml(string strUrl, string PostData, RequestHeaders_class RequestHeaders, string[] Headers, int nTimeOut = 9000)
         {
@@ -495,8 +497,9 @@ namespace readHtml
                 sr = new StreamReader(webResponse.GetResponseStream(), Encoding.UTF8);
                 result = sr.ReadToEnd();
             }
-            catch
+            catch (Exception ex)
             {
+                lastError = ex.Message;
             }
             finally
             {
@@ -629,9 +632,9 @@ namespace readHtml
     {
         public static void SetCertificatePolicy()
         {
-            // The callback is process-wide and affects every HTTPS request. With a multicast
-            // delegate, only the last handler's return value counts.
-            ServicePointManager.ServerCertificateValidationCallback = (System.Net.Security.RemoteCertificateValidationCallback)System.Delegate.Combine(ServicePointManager.ServerCertificateValidationCallback, new System.Net.Security.RemoteCertificateValidationCallback(RemoteCertificateValidate));
+            // The callback is process-wide and affects every HTTPS request. It is set, not
+            // added, so repeated calls keep a single handler.
+            ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(RemoteCertificateValidate);
         }
 
         private static bool RemoteCertificateValidate(object sender, System.Security.Cryptography.X509Certificates.X509Certificate cert, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors error)
@@ -652,7 +655,9 @@ namespace readHtml
                 try
                 {
                     Referer = value;
-                    Host = Regex.Match(Referer, "https*://(.*?)/").Groups[1].Value;
+                    // The host ends at the first '/' after "://", or at the end of an address
+                    // with no path.
+                    Host = Regex.Match(Referer, "https*://([^/]*)").Groups[1].Value;
                 }
                 catch
                 {
