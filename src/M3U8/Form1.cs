@@ -106,9 +106,9 @@ namespace M3U8
                     Widget.totalProgressBar.Value = Value;
                 }
             }
-            catch (Exception e7)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:置总进度,原因:{0}", e7.Message));
+                Sharing.WriteBug(string.Format("发生位置:置总进度,原因:{0}", ex.Message));
             }
         }
 
@@ -119,9 +119,9 @@ namespace M3U8
 
                 comboBox1.Items.Clear();
             }
-            catch (Exception e8)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:清空组合框项目,原因:{0}", e8.Message));
+                Sharing.WriteBug(string.Format("发生位置:清空组合框项目,原因:{0}", ex.Message));
             }
         }
 
@@ -143,9 +143,9 @@ namespace M3U8
                     caption = textThis.Text;
                 }
             }
-            catch (Exception e8)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:编辑框置标题或取标题,原因:{0}", e8.Message));
+                Sharing.WriteBug(string.Format("发生位置:编辑框置标题或取标题,原因:{0}", ex.Message));
             }
 
             return caption;
@@ -160,9 +160,9 @@ namespace M3U8
                     liabelThis.Text = caption;
                 }
             }
-            catch (Exception e9)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:标签置标题,原因:{0}", e9.Message));
+                Sharing.WriteBug(string.Format("发生位置:标签置标题,原因:{0}", ex.Message));
             }
             return caption;
         }
@@ -173,9 +173,9 @@ namespace M3U8
             {
                 buttonThis.Enabled = value;
             }
-            catch (Exception e9)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:按钮设置禁止,原因:{0}", e9.Message));
+                Sharing.WriteBug(string.Format("发生位置:按钮设置禁止,原因:{0}", ex.Message));
             }
 
         }
@@ -187,9 +187,9 @@ namespace M3U8
                 LabelThis.Text = caption;
 
             }
-            catch (Exception e9)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:按钮置标题或取标题,原因:{0}", e9.Message));
+                Sharing.WriteBug(string.Format("发生位置:按钮置标题或取标题,原因:{0}", ex.Message));
             }
             
         }
@@ -199,9 +199,9 @@ namespace M3U8
             try
             {
                Widget.List.Items[line].BackColor = ItemsColor;
-            }catch(Exception e10)
+            }catch(Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:自动滚行,原因:{0}", e10.Message));
+                Sharing.WriteBug(string.Format("发生位置:自动滚行,原因:{0}", ex.Message));
             }
         }
 
@@ -218,9 +218,9 @@ namespace M3U8
                     Widget.List.Items[line].Selected = true;
                     Widget.List.EnsureVisible(line);
                 }
-            }catch(Exception e11)
+            }catch(Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:自动滚行,原因:{0}", e11.Message));
+                Sharing.WriteBug(string.Format("发生位置:自动滚行,原因:{0}", ex.Message));
             }
            
         }
@@ -249,9 +249,9 @@ namespace M3U8
                 if ((ItemsIndex < 0) || (ItemsIndex > Widget.List.Items.Count)) return;
                 Widget.List.Items[ItemsIndex].SubItems[SubItemsIndex].Text = Txt;
             }
-            catch (Exception e12)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:置列表标题,原因:{0}", e12.Message));
+                Sharing.WriteBug(string.Format("发生位置:置列表标题,原因:{0}", ex.Message));
             }
         }
 
@@ -263,9 +263,9 @@ namespace M3U8
                 string s = Widget.List.Items[ItemsIndex].SubItems[SubItemsIndex].Text;
                 return s;
             }
-            catch (Exception e12)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:取列表标题,原因:{0}", e12.Message));
+                Sharing.WriteBug(string.Format("发生位置:取列表标题,原因:{0}", ex.Message));
                 return "";
             }
 
@@ -279,9 +279,9 @@ namespace M3U8
             {
                 Widget.Ssp.Items[itemsIndex].Text = txt;
             }
-            catch (Exception e13)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:设置状态栏文本,原因:{0}", e13.Message));
+                Sharing.WriteBug(string.Format("发生位置:设置状态栏文本,原因:{0}", ex.Message));
             }
         }
 
@@ -293,9 +293,9 @@ namespace M3U8
             {
                 Widget.start.Enabled = value;
             }
-            catch (Exception e29)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:禁止其它操作,原因:{0}", e29.Message));
+                Sharing.WriteBug(string.Format("发生位置:禁止其它操作,原因:{0}", ex.Message));
             }
         }
 
@@ -394,8 +394,8 @@ namespace M3U8
                     Widget.List.Invoke(LvSetColor, new object[]{i,Color.White});               
                 }
 
-            }catch(Exception e19){
-                Sharing.WriteBug(string.Format("发生位置:重置状态,原因:{0}", e19.Message));
+            }catch(Exception ex){
+                Sharing.WriteBug(string.Format("发生位置:重置状态,原因:{0}", ex.Message));
             }
         }
 
@@ -458,9 +458,9 @@ namespace M3U8
                 // Reached when the Stop button aborts thread_ during parsing.
                 Widget.Ssp.Invoke(PSetTxt, new object[] { 1, "终止解析" });
             }
-            catch (Exception e20)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:开始解析,原因:{0}", e20.Message));
+                Sharing.WriteBug(string.Format("发生位置:开始解析,原因:{0}", ex.Message));
             }
             finally
             {
@@ -479,9 +479,9 @@ namespace M3U8
                 label10.Invoke(LabelSetText, new object[] { label10, "加密类型:" });     //加密类型
                 label7.Invoke(LabelSetText, new object[] { label7, "预估时长:" });//预估时长
             }
-            catch (Exception e18)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:置专辑信息1,原因:{0}", e18.Message));
+                Sharing.WriteBug(string.Format("发生位置:置专辑信息1,原因:{0}", ex.Message));
             }
         }
 
@@ -502,9 +502,9 @@ namespace M3U8
                 Widget.Ssp.Invoke(PSetTxt, new object[] { 1, s });
                 Sharing.setTips("解析成功!");
             }
-            catch (Exception e17)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:置专辑信息,原因:{0}", e17.Message));
+                Sharing.WriteBug(string.Format("发生位置:置专辑信息,原因:{0}", ex.Message));
             }
 
         }
@@ -599,9 +599,9 @@ namespace M3U8
                 }
 
             }
-            catch (Exception e21)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:M3U8窗口初始化,原因:{0}", e21.Message));
+                Sharing.WriteBug(string.Format("发生位置:M3U8窗口初始化,原因:{0}", ex.Message));
             }
 
             try
@@ -762,8 +762,8 @@ namespace M3U8
                 // while a non-number, zero or negative gives 60000.
                 optionParameter.Timeout = (time > 0) ? 1000 * time : 60000;
                
-            }catch(Exception e16){
-                Sharing.WriteBug(string.Format("发生位置:载入下载参数,原因:{0}", e16.Message));
+            }catch(Exception ex){
+                Sharing.WriteBug(string.Format("发生位置:载入下载参数,原因:{0}", ex.Message));
                 bot = false;
             }
             return bot; 
@@ -844,9 +844,9 @@ namespace M3U8
                 }
                 else if (single == false && Stop == false && HttpFile.Count < optionParameter.NumberOfTasks) { startDownload(); }
             }
-            catch (Exception e15)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:开始下载,原因:{0}", e15.Message));
+                Sharing.WriteBug(string.Format("发生位置:开始下载,原因:{0}", ex.Message));
                 complete(false);
             }
         }
@@ -924,9 +924,9 @@ namespace M3U8
                     }
                 }
             }
-            catch (Exception e14)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:添加下载任务,原因:{0}", e14.Message));
+                Sharing.WriteBug(string.Format("发生位置:添加下载任务,原因:{0}", ex.Message));
                 Bot = false;
             }
             return Bot;
@@ -1048,9 +1048,9 @@ namespace M3U8
                         {
                             File.Delete(pathT); File.Move(newPath,pathT);
                         }
-                    }catch(Exception e1)
+                    }catch(Exception ex)
                     {
-                        Sharing.WriteBug(string.Format("发生位置:完成任务(单),原因:{0}", e1.Message));
+                        Sharing.WriteBug(string.Format("发生位置:完成任务(单),原因:{0}", ex.Message));
                     }
                 }
 
@@ -1126,9 +1126,9 @@ namespace M3U8
                 File.Delete(urlTxt.savePath + ".txt");
 
             }
-            catch (Exception e13)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:ffmpeg合并,原因:{0}", e13.Message));
+                Sharing.WriteBug(string.Format("发生位置:ffmpeg合并,原因:{0}", ex.Message));
             }
             
         }
@@ -1207,9 +1207,9 @@ namespace M3U8
                 }
 
             }
-            catch (Exception e19)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:laterStage合并,原因:{0}", e19.Message));
+                Sharing.WriteBug(string.Format("发生位置:laterStage合并,原因:{0}", ex.Message));
             }
         }
 
@@ -1260,9 +1260,9 @@ namespace M3U8
                 xml.Save(xmlPath + ".xml");
 
             }
-            catch (Exception e16)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:写xml,原因:{0}", e16.Message));
+                Sharing.WriteBug(string.Format("发生位置:写xml,原因:{0}", ex.Message));
             }
         }
         //修改扩展名,加密视频设为 .~ts
@@ -1361,9 +1361,9 @@ namespace M3U8
                     }
                 }
                 catch (ThreadAbortException){ }
-                catch (Exception e10)
+                catch (Exception ex)
                 {
-                    Sharing.WriteBug(string.Format("发生位置:下载回调函数,原因:{0}", e10.Message));
+                    Sharing.WriteBug(string.Format("发生位置:下载回调函数,原因:{0}", ex.Message));
                 }
 
 
@@ -1402,9 +1402,9 @@ namespace M3U8
                     Txt = (size / Math.Pow(z, 4)).ToString("f2") + "T";
                 }
             }
-            catch (Exception e7)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:转换大小,原因:{0}", e7.Message));
+                Sharing.WriteBug(string.Format("发生位置:转换大小,原因:{0}", ex.Message));
             }
             return Txt;
         }
@@ -1426,9 +1426,9 @@ namespace M3U8
                 }
                 if (n > -1) HttpFile.RemoveAt(n);
             }
-            catch (Exception e7)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:删除线程,原因:{0}", e7.Message));
+                Sharing.WriteBug(string.Format("发生位置:删除线程,原因:{0}", ex.Message));
             }
         }
 
@@ -1530,9 +1530,9 @@ namespace M3U8
                 if (comboBox_mergeWay.Visible) comboBox_mergeWay.Enabled = Bot;
 
             }
-            catch (Exception e5)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:button_Analysis_EnabledChanged,原因:{0}", e5.Message));
+                Sharing.WriteBug(string.Format("发生位置:button_Analysis_EnabledChanged,原因:{0}", ex.Message));
             }
         }
 
@@ -1676,9 +1676,9 @@ namespace M3U8
 
 
             }
-            catch (Exception e11)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:取HTTP请求头,原因:{0}", e11.Message));
+                Sharing.WriteBug(string.Format("发生位置:取HTTP请求头,原因:{0}", ex.Message));
                 RequestHeader._Referer = m4a;
             }
 
@@ -1726,9 +1726,9 @@ namespace M3U8
                 }
                 
             }
-            catch(Exception e22)
+            catch(Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:取自定义cookie,原因:{0}", e22.Message));
+                Sharing.WriteBug(string.Format("发生位置:取自定义cookie,原因:{0}", ex.Message));
             }
             return Cookie.ToString();
         }
@@ -1868,9 +1868,9 @@ namespace M3U8
                 Sharing.setTips("终止合并!");
                 Widget.Ssp.Invoke(PSetTxt, new object[] { 1, "终止合并!" });
             }
-            catch (Exception e2)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:手动合并,原因:{0}", e2.Message));
+                Sharing.WriteBug(string.Format("发生位置:手动合并,原因:{0}", ex.Message));
             }
             finally
             {
@@ -1902,9 +1902,9 @@ namespace M3U8
                 }
                 if (Strtxt.Length > 5)File.WriteAllText(txtPath + ".txt", Strtxt.ToString());
             }
-            catch (Exception e3)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:构造合并列表,原因:{0}", e3.Message));
+                Sharing.WriteBug(string.Format("发生位置:构造合并列表,原因:{0}", ex.Message));
             }
             return fileIsLeak;
         }
@@ -1943,9 +1943,9 @@ namespace M3U8
                 if (Strtxt.Length > 5) File.WriteAllText(txtPath + ".txt", Strtxt.ToString());
 
             }
-            catch (Exception e4)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:构造合并列表,原因:{0}", e4.Message));
+                Sharing.WriteBug(string.Format("发生位置:构造合并列表,原因:{0}", ex.Message));
             }
             return fileIsLeak;
         }
@@ -2091,9 +2091,9 @@ namespace M3U8
                 }
 
             }
-            catch (Exception e23)
+            catch (Exception ex)
             {
-                Sharing.WriteBug(string.Format("发生位置:开始解析,原因:{0}", e23.Message));
+                Sharing.WriteBug(string.Format("发生位置:开始解析,原因:{0}", ex.Message));
             }
         }
 
