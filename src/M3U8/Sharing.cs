@@ -17,10 +17,7 @@ namespace M3U8
         {
             var s = Application.StartupPath;
             // Ensures a trailing backslash, so "C:\App" becomes "C:\App\".
-            var Path = s.Substring(s.Length - 1, 1) != @"\" ? s + @"\" : s;
-            s = Path;
-            s = Path;
-            return s;
+            return s.Substring(s.Length - 1, 1) != @"\" ? s + @"\" : s;
         }
         //获取正则表达式匹配的文本字符串
         public static string RegexGetText(string Text, string RegexText, int Index)
@@ -30,8 +27,7 @@ namespace M3U8
                 Match match = Regex.Match(Text, RegexText, RegexOptions.IgnoreCase);
                 if (match.Success)
                 {
-                    var _with2 = match.Groups;
-                    return _with2[Index].Value;
+                    return match.Groups[Index].Value;
                 }
                 else
                 {

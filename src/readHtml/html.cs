@@ -25,20 +25,20 @@ namespace readHtml
             // again.
             Util.SetCertificatePolicy();
             string strResult;
-            var _with1 = (HttpWebRequest)WebRequest.Create(URL);
+            var webRequest = (HttpWebRequest)WebRequest.Create(URL);
             // This method has no try block, so timeouts, HTTP error statuses and bad URLs throw to
             // the caller.
-            _with1.Timeout = 9000;
-            _with1.Method = "GET";
-            var _with2 = _with1.GetResponse() as HttpWebResponse;
-            var myStream = _with2.GetResponseStream();
+            webRequest.Timeout = 9000;
+            webRequest.Method = "GET";
+            var webResponse = webRequest.GetResponse() as HttpWebResponse;
+            var myStream = webResponse.GetResponseStream();
             // The body is always decoded as UTF-8, whatever charset the page declares.
             StreamReader sr = new StreamReader(myStream, Encoding.GetEncoding("utf-8"));
             strResult = sr.ReadToEnd();
             //关闭连接
-            _with2.Close();
+            webResponse.Close();
             myStream.Close();
-            _with1.Abort();
+            webRequest.Abort();
             return strResult;
         }
         //UTF-8转换为=GB2312
