@@ -64,7 +64,7 @@ namespace M3U8
         public static textSetText_Delegate textSetTxt;
         public labelSetText_Delegate LabelSetText;
         public setEnabled ButtonEnabled;
-        public buttonSetText_Delegate labelSetTxt;
+        public buttonSetText_Delegate buttonSetTxt;
         public LvAddItemsDelegate lvAddItemsDelegate;
         private LvSetItemsColorDelegate LvSetColor;
         private PSetItemsTxt lvLineScroll;
@@ -83,7 +83,7 @@ namespace M3U8
             PSetTxt = new PSetItemsTxt(setPrompt);
             PEnabled = new PrunEnabled(runEnabled);
             lvLineScroll = new PSetItemsTxt(LineScroll);
-            labelSetTxt = new buttonSetText_Delegate(ButtonSetText);
+            buttonSetTxt = new buttonSetText_Delegate(ButtonSetText);
             lvAddItemsDelegate = new LvAddItemsDelegate(lvAddIst);
             ButtonEnabled = new setEnabled(ButtSetEnabled);
             LabelSetText = new labelSetText_Delegate(labelSetText);
@@ -151,13 +151,13 @@ namespace M3U8
             return caption;
         }
 
-        public string labelSetText(Label liabelThis, string caption)
+        public string labelSetText(Label labelThis, string caption)
         {
             try
             {
                 if (caption != null)
                 {
-                    liabelThis.Text = caption;
+                    labelThis.Text = caption;
                 }
             }
             catch (Exception ex)
@@ -180,11 +180,11 @@ namespace M3U8
 
         }
 
-        public void ButtonSetText(Button LabelThis, string caption)
+        public void ButtonSetText(Button buttonThis, string caption)
         {
             try
             {
-                LabelThis.Text = caption;
+                buttonThis.Text = caption;
 
             }
             catch (Exception ex)
@@ -234,7 +234,7 @@ namespace M3U8
         public static GetLvItemsDelegate getLvItemsDelegate;
 
         public delegate void buttonSetText_Delegate(Button buttonThis, string caption);
-        public delegate string labelSetText_Delegate(Label liabelThis, string caption);
+        public delegate string labelSetText_Delegate(Label labelThis, string caption);
         public delegate void setEnabled(Button buttonThis, bool value);
         public delegate string textSetText_Delegate(TextBox textThis, string caption);
 
@@ -432,7 +432,7 @@ namespace M3U8
                     Widget.List.Invoke(lvAddItemsDelegate, new object[] { tsList });//列表
                     textBox_Header.Invoke(textSetTxt, new object[] { this.textBox_Header, urlTxt.Header });
                     textBox_FileName.Invoke(textSetTxt, new object[] { this.textBox_FileName, getFileName() });
-                    button_Analysis.Invoke(labelSetTxt, new object[] { this.button_Analysis, "开始下载" });
+                    button_Analysis.Invoke(buttonSetTxt, new object[] { this.button_Analysis, "开始下载" });
                     SetAlbum(urlTxt);
                 }
                 else
@@ -740,14 +740,14 @@ namespace M3U8
                     
                 if (HttpFile.Count >= 1)
                 {
-                    foreach (HttpReadFile aa in HttpFile.ToArray())
+                    foreach (HttpReadFile fileDownload in HttpFile.ToArray())
                     {
 
-                        if (File.Exists(aa._Path))
+                        if (File.Exists(fileDownload._Path))
                         {
-                            File.Delete(aa._Path);
+                            File.Delete(fileDownload._Path);
                         }
-                        deleteHttpFileObject(aa);
+                        deleteHttpFileObject(fileDownload);
                     }
                 }
                 
@@ -1245,10 +1245,10 @@ namespace M3U8
                     XmlElement mark = xml.CreateElement("Ts");
                     //AES-128才有这些属性
                     if (tsList[i].Key.isEncryption) {
-                        XmlAttribute keyWay = xml.CreateAttribute("IV");
-                        keyWay.InnerText = tsList[i].Key.IvValue == null ? "无" : tsList[i].Key.IvValue;
+                        XmlAttribute ivAttribute = xml.CreateAttribute("IV");
+                        ivAttribute.InnerText = tsList[i].Key.IvValue == null ? "无" : tsList[i].Key.IvValue;
 
-                        mark.SetAttributeNode(keyWay);
+                        mark.SetAttributeNode(ivAttribute);
                     
                     
                     
@@ -1553,9 +1553,9 @@ namespace M3U8
                     {
                         Stop = true;
                         errorFrequency = 0;
-                        foreach (HttpReadFile aa in HttpFile)
+                        foreach (HttpReadFile fileDownload in HttpFile)
                         {
-                            aa.Stop();
+                            fileDownload.Stop();
                         
                         }
                     }
@@ -1973,7 +1973,7 @@ namespace M3U8
                 outputStream = new FileStream(tsSavePath, FileMode.Append);
                 int ii = 0;
                 byte[] tsArray;//取出的二进制数据
-                int lgevg = 0;//记录字节长度
+                int writtenLength = 0;//记录字节长度
                 foreach (Catalog_Struct item in tsList)
                 {
 
@@ -1987,7 +1987,7 @@ namespace M3U8
                         ii++;
                         tsArray = File.ReadAllBytes(fileUrlPath);
                         outputStream.Write(tsArray, 0, tsArray.Length);
-                        lgevg = lgevg + tsArray.Length;
+                        writtenLength = writtenLength + tsArray.Length;
 
                         shedProgress = ((double)ii / (double)tsList.Count) * 100;
                         Widget.Ssp.Invoke(SetBarValue, new object[] { Convert.ToInt32(shedProgress), string.Empty });
@@ -2003,7 +2003,7 @@ namespace M3U8
 
                 // Success needs the file length to equal exactly the bytes written in this call. A
                 // target that already held data, or no segment found, counts as failure.
-                if (outputStream.Length == lgevg && outputStream.Length > 0)
+                if (outputStream.Length == writtenLength && outputStream.Length > 0)
                 {
                     Sharing.setTips("合并文件成功!");
                     result = true;
@@ -2073,7 +2073,7 @@ namespace M3U8
                         Widget.List.Invoke(lvAddItemsDelegate, new object[] { tsList });//列表
                         textBox_Header.Invoke(textSetTxt, new object[] { this.textBox_Header, urlTxt.Header });
                         textBox_FileName.Invoke(textSetTxt, new object[] { this.textBox_FileName, getFileName() });
-                        button_Analysis.Invoke(labelSetTxt, new object[] { this.button_Analysis, "开始下载" });
+                        button_Analysis.Invoke(buttonSetTxt, new object[] { this.button_Analysis, "开始下载" });
                         SetAlbum(urlTxt);
                     }
                     else

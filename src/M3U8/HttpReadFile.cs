@@ -413,7 +413,7 @@ namespace M3U8
                 // extension the index lands past the end, Remove throws, and the catch below only
                 // logs it.
                 int M3U8_EXTLength = System.IO.Path.GetExtension(Path).Length - 1;
-                string PATH = Path.Remove(Path.Length - M3U8_EXTLength, 1);
+                string newPath = Path.Remove(Path.Length - M3U8_EXTLength, 1);
                 //判断文件下载失败
                 if (!File.Exists(Path))
                 {
@@ -421,18 +421,18 @@ namespace M3U8
                 }
                 // If the target exists, a free name such as "a(1).ts" or "a(2).ts" is chosen, so
                 // no existing file is overwritten.
-                PATH = reName(PATH);//重命名文件
+                newPath = reName(newPath);//重命名文件
                 if (!isEncryption)
                 {
-                    File.Move(Path, PATH);
+                    File.Move(Path, newPath);
                 }
                 else
                 {
                     byte[] buffer = File.ReadAllBytes(Path);
                     if (buffer.Length < 1)
                     {
-                        File.Move(Path, PATH);
-                        Path = PATH;
+                        File.Move(Path, newPath);
+                        Path = newPath;
                         return;
                     }
                     // Any decryption error comes back as an empty array, and then the download
@@ -445,12 +445,12 @@ namespace M3U8
                     }
                     else
                     {
-                        File.WriteAllBytes(PATH, buffer);
+                        File.WriteAllBytes(newPath, buffer);
                         File.Delete(Path);
                     }
                 }
                 // After success _Path points to the renamed or decrypted file.
-                Path = PATH;
+                Path = newPath;
             }
             catch (Exception ex)
             {
@@ -544,16 +544,16 @@ namespace M3U8
         {
 
             int i = 1;
-            string RETURN = fileName + Ext;//原下载时用户使用的文件名完整路径
-            while (File.Exists(RETURN))
+            string fullPath = fileName + Ext;//原下载时用户使用的文件名完整路径
+            while (File.Exists(fullPath))
             {
                 // Numbering starts at (1): when "a.ts" and "a(1).ts" exist the result is
                 // "a(2).ts". Only the file name is returned, and reName joins it back to the
                 // directory.
-                RETURN = fileName + "(" + i.ToString() + ")" + Ext;
+                fullPath = fileName + "(" + i.ToString() + ")" + Ext;
                 i++;
             }
-            return System.IO.Path.GetFileName(RETURN);
+            return System.IO.Path.GetFileName(fullPath);
         }
     }
 }

@@ -954,7 +954,7 @@ namespace M3U8
 				struct_mergeParameter mergeParameter = ((struct_mergeParameter)(Parameter));
 				if (mergeParameter.isKey)
 				{
-					mergeParameter.tsPath = decrypt1(mergeParameter);
+					mergeParameter.tsPath = decryptToFolder(mergeParameter);
 				}
 				if (mergeParameter.tsPath.Count < 2)
 				{
@@ -962,7 +962,7 @@ namespace M3U8
 				}
 				else if (mergeParameter.mergeWay == 0)
 				{
-					crucialWork = ffmpeg_merge1(Path.Combine(mergeParameter.savePath, mergeParameter.saveFileName), mergeParameter.tsPath);
+					crucialWork = ffmpeg_merge(Path.Combine(mergeParameter.savePath, mergeParameter.saveFileName), mergeParameter.tsPath);
 				}
 				else if (mergeParameter.mergeWay == 1)
 				{
@@ -1016,7 +1016,7 @@ namespace M3U8
 			return TsPath;
 		}
 		
-		private bool ffmpeg_merge1(string savePath, List<string> TsPath)
+		private bool ffmpeg_merge(string savePath, List<string> TsPath)
 		{
 			panel2.Invoke(this.panelEnabled, panel2, false);
 			StringBuilder TsDescription = new StringBuilder();
@@ -1109,16 +1109,16 @@ namespace M3U8
 		/// A segment that decrypts to no data, like any exception, clears the list, so startMerge
 		/// then sees fewer than two paths and reports an error.
 		/// </summary>
-		private List<string> decrypt1(struct_mergeParameter mergeParameter)
+		private List<string> decryptToFolder(struct_mergeParameter mergeParameter)
 		{
 			this.label2.Invoke(this.labelVisible, this.label2, true, "正在解密请稍候....");
 			byte[] byteData;
 			List<string> TsPath = mergeParameter.tsPath;
-			List<string> TsPath2 = new List<string>();
+			List<string> decryptedTsPath = new List<string>();
 			byte IvClass = mergeParameter.IvClass;
 			string IvValue = mergeParameter.IvValue;
 			string fileDir = Path.GetDirectoryName(TsPath[0]);
-			string tempValue1 = string.Empty, tempValue2 = string.Empty;
+			string segmentName = string.Empty, decryptedPath = string.Empty;
 			List<string> IVTable = new List<string>();
 			if (IvClass == 2)
 			{
@@ -1126,7 +1126,7 @@ namespace M3U8
 			}
 			int pos = fileDir.LastIndexOf(Path.DirectorySeparatorChar);
 			double sTemp = 0.0;
-			if (pos < 0) return TsPath2;
+			if (pos < 0) return decryptedTsPath;
 			string fileName = fileDir.Substring(pos + 1);
 			fileDir = string.Format(@"{0}\[解密]{1}",fileDir.Substring(0, pos), fileName);
 			if (!Directory.Exists(fileDir)) {
@@ -1150,17 +1150,17 @@ namespace M3U8
 					if (byteData.Length > 0)
 					{
 						byteData = AESDecryptByte(byteData, mergeParameter.key, IvValue);
-						tempValue1 = Path.GetFileName(TsPath[i]);
+						segmentName = Path.GetFileName(TsPath[i]);
 						if (byteData.Length > 0)
 						{
-							tempValue2 = string.Format(@"{0}\{1}", fileDir, tempValue1);
-							File.WriteAllBytes(tempValue2, byteData);
-							TsPath2.Add(tempValue2);
+							decryptedPath = string.Format(@"{0}\{1}", fileDir, segmentName);
+							File.WriteAllBytes(decryptedPath, byteData);
+							decryptedTsPath.Add(decryptedPath);
 						}
 						else
 						{
 							// A segment that fails to decrypt fails the whole merge.
-							TsPath2.Clear();
+							decryptedTsPath.Clear();
 							break;
 						}
 						// For example, segment 1 of 3 gives 33.3, which becomes 33. The last
@@ -1179,13 +1179,13 @@ namespace M3U8
 			}
 			catch
 			{
-				TsPath2.Clear();
+				decryptedTsPath.Clear();
 			}
 			finally
 			{
 				this.label2.Invoke(this.labelVisible, this.label2, false, "正在解密请稍候....");
 			}
-			return TsPath2;
+			return decryptedTsPath;
 		}
 		
 		/// <summary>
