@@ -260,8 +260,7 @@ namespace M3U8
             try
             {
                 if ((ItemsIndex < 0) || (ItemsIndex > Widget.List.Items.Count)) return "";
-                string s = Widget.List.Items[ItemsIndex].SubItems[SubItemsIndex].Text;
-                return s;
+                return Widget.List.Items[ItemsIndex].SubItems[SubItemsIndex].Text;
             }
             catch (Exception ex)
             {
@@ -553,7 +552,7 @@ namespace M3U8
                 Sharing.ffmpegPath = Initialization.ini.GetKeyText(Sharing.StartupPath() + "Register.ini", "程序配置", "ffmpeg", Sharing.StartupPath() + "commandLineExe\\\\ffmpeg.exe");
                 if (!File.Exists( Sharing.ffmpegPath))
                 {
-                    Sharing.ffmpegPath = Sharing.StartupPath() + "commandLineExe\\\\ffmpeg.exe"; ;
+                    Sharing.ffmpegPath = Sharing.StartupPath() + "commandLineExe\\\\ffmpeg.exe";
                 }
                 if (!File.Exists(Sharing.ffmpegPath)) 
                 {
@@ -647,7 +646,7 @@ namespace M3U8
         {
             // Row actions need a selection and an idle start button. Ad removal also needs at
             // least 10 rows, and manual merge also needs a finished run.
-            bool enabled = (this.doubleBufferListView1.SelectedIndices.Count > 0 && button_Analysis.Enabled==true)? true : false;
+            bool enabled = this.doubleBufferListView1.SelectedIndices.Count > 0 && button_Analysis.Enabled==true;
             下载选中项ToolStripMenuItem.Enabled = enabled;
             删除选中项ToolStripMenuItem.Enabled = enabled;
             toolStripMenuItem2.Enabled = enabled;
@@ -1005,7 +1004,6 @@ namespace M3U8
         {
             // This has the opposite sense to complete(bool). It returns true while at least one
             // row after the cursor still matches sign.
-            Boolean Bools = false;
             int id = -1;
             for (int i = index + 1; i < doubleBufferListView1.Items.Count; i++)
             {
@@ -1014,8 +1012,7 @@ namespace M3U8
                     id = i; break;
                 }
             }
-            Bools = (id == -1) ? false : true;
-            return Bools;
+            return id != -1;
         }
         //完成
         private bool complete(bool isAction,int index,String pathT)
@@ -1227,9 +1224,7 @@ namespace M3U8
                 // The template root must carry URL, isEncryption and Key attributes. A missing one
                 // throws and is logged, and no XML is saved.
                 xml.LoadXml(Resource1.XmlTxt);
-                XmlElement root = null;
-
-                root = xml.DocumentElement;
+                XmlElement root = xml.DocumentElement;
                 root.Attributes["URL"].Value = urlTxt.urlTxt;
                 root.Attributes["isEncryption"].Value = tsList[0].Key.isEncryption.ToString();
                 root.Attributes["Key"].Value = tsList[0].Key.key == null? "无": tsList[0].Key.key;
@@ -1618,7 +1613,7 @@ namespace M3U8
             if (ts.Minutes > 0) { dateDiff.Append(ts.Minutes.ToString() + "分钟"); }
             if (ts.Seconds > 0) { dateDiff.Append(ts.Seconds.ToString() + "秒"); }
             if (ts.Milliseconds > 0) { dateDiff.Append(ts.Milliseconds.ToString() + "毫秒"); }
-            return dateDiff.ToString(); ;
+            return dateDiff.ToString();
         }
 
         private void button2_Click(object sender, EventArgs e)
@@ -1989,7 +1984,7 @@ namespace M3U8
                         outputStream.Write(tsArray, 0, tsArray.Length);
                         writtenLength = writtenLength + tsArray.Length;
 
-                        shedProgress = ((double)ii / (double)tsList.Count) * 100;
+                        shedProgress = ((double)ii / tsList.Count) * 100;
                         Widget.Ssp.Invoke(SetBarValue, new object[] { Convert.ToInt32(shedProgress), string.Empty });
                         Widget.Ssp.Invoke(PSetTxt, new object[] { 3, Math.Round(shedProgress, 1).ToString("0.00") + "%" });
 

@@ -260,7 +260,6 @@ namespace M3U8
                     // event, then reports Resume's state 5 and continues as 2.
                     if (DownloadState == 1)
                     {
-                        DownloadState = 1;
                         schedule(this, DownloadState, id, 0);
                         autoEvent.WaitOne();
                         schedule(this, DownloadState, id, 0);
@@ -470,14 +469,13 @@ namespace M3U8
             List<byte> TByteS = new List<byte>();
             try
             {
-                byte[] toEncryptArray = DataByteS;
                 // The key is the UTF-8 bytes of its string. The IV is the bytes of its hex digits
                 // when written as "0x..." (as in a playlist's IV attribute), else the UTF-8 bytes
                 // of its string. The key must come to 16, 24 or 32 bytes and the IV to 16;
                 // otherwise the setter throws and an empty array is returned.
                 byte[] secretKeys = System.Text.Encoding.UTF8.GetBytes(secretKey);
                 byte[] Iv = IvString.StartsWith("0x", StringComparison.OrdinalIgnoreCase) ? System.Runtime.Remoting.Metadata.W3cXsd2001.SoapHexBinary.Parse(IvString.Substring(2)).Value : System.Text.Encoding.UTF8.GetBytes(IvString);
-                mStream = new MemoryStream(toEncryptArray);
+                mStream = new MemoryStream(DataByteS);
                 aes = new RijndaelManaged();
                 aes.Mode = System.Security.Cryptography.CipherMode.CBC;
                 aes.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
@@ -488,8 +486,8 @@ namespace M3U8
                 cStream = new CryptoStream(mStream, aes.CreateDecryptor(), CryptoStreamMode.Read);
                 // readCount is the plaintext length with PKCS7 padding removed. For example, 32
                 // bytes of ciphertext ending in a full padding block give 16.
-                byte[] SourceByteS = new byte[toEncryptArray.Length + 32];
-                int readCount = cStream.Read(SourceByteS, 0, toEncryptArray.Length + 32);
+                byte[] SourceByteS = new byte[DataByteS.Length + 32];
+                int readCount = cStream.Read(SourceByteS, 0, DataByteS.Length + 32);
                 Array.Resize(ref SourceByteS, readCount);
                 TByteS.AddRange(SourceByteS);
                 if (cStream != null)

@@ -414,7 +414,7 @@ namespace M3U8
             try
             {
                 //拿到存储的地址
-                string url_2 = AES.defectUrl == String.Empty ? String.Empty : AES.defectUrl;
+                string url_2 = AES.defectUrl;
                 //取出密钥的地址
                 string keyUrl = Sharing.RegexGetText(m3u8Txt, "URI=\"(.+?(.key){0,1})\"", 1);
                 //取向量

@@ -640,21 +640,15 @@ namespace M3U8
 				}
 				else if (size < Math.Pow(constValue, 2))
 				{
-					double Value;
-					Value = size / constValue;
-					return Value.ToString("f2") + "K";
+					return (size / constValue).ToString("f2") + "K";
 				}
 				else if (size < Math.Pow(constValue, 3))
 				{
-					double Value;
-					Value = size / Math.Pow(constValue, 2);
-					return Value.ToString("f2") + "M";
+					return (size / Math.Pow(constValue, 2)).ToString("f2") + "M";
 				}
 				else if (size < Math.Pow(constValue, 4))
 				{
-					double Value;
-					Value = size / Math.Pow(constValue, 3);
-					return Value.ToString("f2") + "G";
+					return (size / Math.Pow(constValue, 3)).ToString("f2") + "G";
 				}
 				else
 				{
@@ -673,9 +667,9 @@ namespace M3U8
 			string Parameter = string.Format("-i \"{0}\"", mediaPath);
 			string text = Pipeline.pipeline.executeConsole(Sharing.StartupPath() + @"commandLineExe\ffmpeg.exe", Parameter, Encoding.UTF8);
 			string matchText = Sharing.RegexGetText(text, @"Duration:(.+?),", 1);
-			mediaIM.duration = (matchText == string.Empty) ? "" : matchText;
+			mediaIM.duration = matchText;
 			matchText = Sharing.RegexGetText(text, @",\s*(\d+x\d+)", 1);
-			mediaIM.resolvingPower = (matchText == string.Empty) ? "" : matchText;
+			mediaIM.resolvingPower = matchText;
 			return mediaIM;
 		}
 		
@@ -858,7 +852,7 @@ namespace M3U8
 			
 			if (isStayMerge)
 			{
-				button1.Enabled = (value ? false : true);
+				button1.Enabled = !value;
 			}
 			else
 			{
@@ -880,10 +874,10 @@ namespace M3U8
 			}
 			struct_mergeParameter mergeParameter = new struct_mergeParameter();
 			mergeParameter.isKey = checkBox2.Checked;
-			mergeParameter.IvClass = ((byte)comboBox1.SelectedIndex);
-			mergeParameter.IvValue = (((mergeParameter.IvClass == 2)) ? comboBox1.Tag.ToString() : textBox_IV.Text);
+			mergeParameter.IvClass = (byte)comboBox1.SelectedIndex;
+			mergeParameter.IvValue = mergeParameter.IvClass == 2 ? comboBox1.Tag.ToString() : textBox_IV.Text;
 			mergeParameter.key = textBox_key.Text;
-			mergeParameter.mergeWay = ((byte)comboBox2.SelectedIndex);
+			mergeParameter.mergeWay = (byte)comboBox2.SelectedIndex;
 			// The dot is looked for in the raw text before illegal characters are removed. ".ts"
 			// is added only when the text has no dot at all.
 			int i = textBox2.Text.LastIndexOf(".");
@@ -951,7 +945,7 @@ namespace M3U8
 			try
 			{
 				Widget.Ssp.Invoke(Form1.PSetTxt, 1, "正在合并,请稍候...");
-				struct_mergeParameter mergeParameter = ((struct_mergeParameter)(Parameter));
+				struct_mergeParameter mergeParameter = (struct_mergeParameter)Parameter;
 				if (mergeParameter.isKey)
 				{
 					mergeParameter.tsPath = decryptToFolder(mergeParameter);
@@ -1225,10 +1219,9 @@ namespace M3U8
 			List<byte> DecryptByte=new List<byte>();
 			try
 			{
-				byte[] message = DataByteS;
 				byte[] Key = System.Text.Encoding.UTF8.GetBytes(secretKey);
 				byte[] Iv = IvString.StartsWith("0x", StringComparison.OrdinalIgnoreCase) ? System.Runtime.Remoting.Metadata.W3cXsd2001.SoapHexBinary.Parse(IvString.Substring(2)).Value : System.Text.Encoding.UTF8.GetBytes(IvString);
-				mStream = new MemoryStream(message);
+				mStream = new MemoryStream(DataByteS);
 				aesProvider = new RijndaelManaged();
 				aesProvider.Mode = CipherMode.CBC;
 				aesProvider.Padding = PaddingMode.PKCS7;
@@ -1241,8 +1234,8 @@ namespace M3U8
 				cStream = new CryptoStream(mStream, aesProvider.CreateDecryptor(), CryptoStreamMode.Read);
 				// PKCS7 decryption never yields more bytes than the input, so this buffer is
 				// always large enough. It is then trimmed to the bytes actually read.
-				byte[] tmp = new byte[message.Length + 32];
-				int readCount = cStream.Read(tmp, 0, message.Length + 32);
+				byte[] tmp = new byte[DataByteS.Length + 32];
+				int readCount = cStream.Read(tmp, 0, DataByteS.Length + 32);
 				Array.Resize(ref tmp, readCount);
 				DecryptByte.AddRange(tmp);
 			}
