@@ -579,7 +579,7 @@ namespace Initialization
 
         /// <summary>
 
-        /// 解密 或 去除节点[实例方法]
+        /// 去除节点[实例方法]
 
         /// </summary>
 
@@ -587,7 +587,7 @@ namespace Initialization
 
         /// <returns></returns>
 
-        public bool DecryptlpApplication(string lpApplicationName)
+        public bool DeleteApplication(string lpApplicationName)
 
         {
 
@@ -615,9 +615,9 @@ namespace Initialization
 
                 // Matches the first "[name]" anywhere in the text, ignoring case as the INI API
                 // does, not only at a line start.
-                int thisStratIndex = strFileText.IndexOf("[" + lpApplicationName + "]", StringComparison.OrdinalIgnoreCase);
+                int thisStartIndex = strFileText.IndexOf("[" + lpApplicationName + "]", StringComparison.OrdinalIgnoreCase);
 
-                if (thisStratIndex > -1)
+                if (thisStartIndex > -1)
 
                 {
 
@@ -627,15 +627,15 @@ namespace Initialization
 
                     // The search starts at the header's ']' and looks for the next '[' at a line
                     // start, so a '[' inside a value of this section does not end it.
-                    int nextStratIndex = strFileText.IndexOf("\n[", thisStratIndex + (len_char + 1));
+                    int nextStartIndex = strFileText.IndexOf("\n[", thisStartIndex + (len_char + 1));
 
 
 
-                    if (nextStratIndex == -1)
+                    if (nextStartIndex == -1)
 
                     {
 
-                        nextStratIndex = strFileText.Length - thisStratIndex;
+                        nextStartIndex = strFileText.Length - thisStartIndex;
 
                     }
 
@@ -643,7 +643,7 @@ namespace Initialization
 
                     {
 
-                        strParam = strFileText.Substring(nextStratIndex);
+                        strParam = strFileText.Substring(nextStartIndex);
 
                     }
 
@@ -651,7 +651,7 @@ namespace Initialization
 
                     // With "[a]\nx=1\n[b]\ny=2" and name "a", the next '[' is at 8 and the result
                     // is "[b]\ny=2". With no later '[', everything from the header on is dropped.
-                    string newsStrText = strFileText.Substring(0, thisStratIndex) + strParam;
+                    string newsStrText = strFileText.Substring(0, thisStartIndex) + strParam;
 
 
 
@@ -690,7 +690,7 @@ namespace Initialization
         /// API, then finds the marker in the raw text and cuts out its line. This relies on the
         /// marker not occurring anywhere else in the file.
         /// </summary>
-        public bool DecryptIniItem(string lpApplicationName, string lpKeyName)
+        public bool DeleteIniItem(string lpApplicationName, string lpKeyName)
 
         {
 
@@ -718,12 +718,12 @@ namespace Initialization
 
                 string strFileText = File.ReadAllText(iniFilePath, Encoding.GetEncoding("gb2312"));
 
-                int thisStratIndex = strFileText.IndexOf("[" + lpApplicationName + "]", StringComparison.OrdinalIgnoreCase);
+                int thisStartIndex = strFileText.IndexOf("[" + lpApplicationName + "]", StringComparison.OrdinalIgnoreCase);
 
 
 
                 // The next section starts at a '[' at a line start; a '[' inside a value is not one.
-                int nextStratIndex = strFileText.IndexOf("\n[", thisStratIndex + (len_char + 1));
+                int nextStartIndex = strFileText.IndexOf("\n[", thisStartIndex + (len_char + 1));
                 // Only the first occurrence from index 1 on is used.
                 int ingIndex = strFileText.IndexOf("LJT5478538908543521", 1);
 
@@ -737,7 +737,7 @@ namespace Initialization
 
                 // Returns false if the marker sits before the section header or its line ends past
                 // the next section header.
-                if (ingIndex < thisStratIndex || (nextStratIndex != -1 && secStartIndex > nextStratIndex))
+                if (ingIndex < thisStartIndex || (nextStartIndex != -1 && secStartIndex > nextStartIndex))
 
                 {
 
@@ -894,23 +894,23 @@ namespace Initialization
 
                 string strFileText = File.ReadAllText(iniFilePath, Encoding.GetEncoding("gb2312"));
 
-                int thisStratIndex = strFileText.IndexOf("[" + lpApplicationName + "]");
+                int thisStartIndex = strFileText.IndexOf("[" + lpApplicationName + "]");
 
 
 
-                if (thisStratIndex == -1) return keyNameList;
+                if (thisStartIndex == -1) return keyNameList;
 
 
 
-                int nextStratIndex = strFileText.IndexOf("[", thisStratIndex + (lpApplicationName.Length + 1));
+                int nextStartIndex = strFileText.IndexOf("[", thisStartIndex + (lpApplicationName.Length + 1));
 
                 string strParam = string.Empty;
 
-                if (nextStratIndex == -1)
+                if (nextStartIndex == -1)
 
                 {
 
-                    strParam = strFileText.Substring(thisStratIndex);
+                    strParam = strFileText.Substring(thisStartIndex);
 
                 }
 
@@ -918,9 +918,9 @@ namespace Initialization
 
                 {
 
-                    int strLength = nextStratIndex - thisStratIndex;
+                    int strLength = nextStartIndex - thisStartIndex;
 
-                    strParam = strFileText.Substring(thisStratIndex, strLength);
+                    strParam = strFileText.Substring(thisStartIndex, strLength);
 
                 }
 
